@@ -1,5 +1,4 @@
 using HandyControl.Data;
-using HandyControl.Themes;
 using Wit.SDK.Modular.Language.Emuns;
 using Wit.SDK.Modular.WitConfig;
 using Wit.SDK.Modular.IxtaNex.Config.constant;

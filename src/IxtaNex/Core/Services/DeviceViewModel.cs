@@ -15,16 +15,12 @@ using Wit.GenSoftware.Windows;
 using HandyControl.Data;
 using SYSMessageBox = HandyControl.Controls.MessageBox;
 using Wit.SDK.Modular.Language.Entity;
-using Wit.SDK.Sensor.Device;
-using Wit.SDK.Sensor.Device.Context;
 using Wit.Searcher.Wpf.Manager;
 using Wit.Searcher.Wpf.Manager.Entity;
 using Wit.Searcher.Wpf.Searcher.Search.Entity;
-using Wit.Searcher.Wpf.Searcher.SearcherManager;
 using Wit.IxtaNex.Modular.Device;
 using Wit.SDK.Modular.Sensor.Modular.DataProcessor.Context;
 using Wit.SDK.Modular.Aop.Context;
-using Wit.SDK.Modular.Language.Context;
 
 namespace Wit.IxtaNex.Core.Services
 {

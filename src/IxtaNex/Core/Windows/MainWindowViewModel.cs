@@ -7,7 +7,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Wit.Controls.Modular.DataView.Controls;
 using Wit.GenSoftware.Windows;
-using Wit.Language.Controls;
 using Wit.SDK.Modular.Aop.Attribute;
 using Wit.SDK.Modular.Language;
 using Wit.SDK.Modular.Language.Entity;
@@ -22,21 +21,14 @@ using Wit.IxtaNex.Core.Services;
 using Wit.Controls.Modular.IapUpdate;
 using Wit.IxtaNex.Windows;
 using static Wit.Framework.Communicate.Serial.Entity.SerialPortOption;
-using Wit.SDK.Modular.DataCenter.Context;
 using Wit.IxtaNex.Core.Modular.WitSensor.Entity;
-using Wit.SDK.Modular.DataProcessor.Context;
 using Wit.Controls.Modular.Stm32ISP.Entity;
 using Wit.Controls.Modular.Stm32ISP.Froms;
-using Wit.SDK.Modular.Sensor.Modular.DataProcessor.CmdProcessor.Service;
-using Wit.SDK.Modular.Sensor.Modular.DataProcessor.RecordDataProcessor.Entity;
 using Wit.SDK.Modular.Broadcast.Context;
 using Wit.Controls.Modular.DataView.Modular.Unity3DModelView.Controls;
 using Wit.Controls.Modular.DataView.Modular.UnityJointModelView.Controls;
-using Wit.Controls.Modular.DataView.Modular.UnityJointModelView.Entity;
-using Wit.SDK.Modular.Sensor.Modular.DataView.DataView.Interface;
 using Wit.SDK.Utils;
 using HandyControl.Controls;
-using Wit.Language.Controls.StyleControls;
 using Wit.Controls.Modular.Configurator.Windows;
 using Wit.Framework.DataView.Modular.ControlViews.FOGView.Controls;
 using Wit.Controls.Modular.MoCap.Windows;
@@ -47,8 +39,6 @@ using Wit.IxtaNex.Core.Modular.WitSensor.Context;
 
 using Wit.IxtaNex.Modular.Receiver;
 using Wit.IxtaNex.Modular.PlayBack;
-using Wit.Modular.Record;
-using Wit.IxtaNex.Core.Service;
 
 
 namespace Wit.IxtaNex.Core.Windows

@@ -3,7 +3,6 @@ using System.Windows;
 using HandyControl.Data;
 using Wit.SDK.Modular.Aop.Attribute;
 using Wit.SDK.Modular.Language.Entity;
-using Wit.SDK.Modular.Platform.WindowManager;
 using Wit.SDK.Modular.Sensor.Device;
 using Wit.SDK.Modular.WPF;
 using Microsoft.Win32;

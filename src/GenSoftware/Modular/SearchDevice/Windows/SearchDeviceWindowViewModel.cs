@@ -181,7 +181,7 @@ namespace Wit.GenSoftware.Modular.SearchDevice.Windows
                 SearchLog(NoSerialPortTips.ToString(), null);
                 return;
             }
-            WitSensorOption option = WitApplication.NowMode;
+            WitProductOption option = WitApplication.NowMode;
 
             // 初始化搜索器并且订阅和执行相关操作事件
             this.Searcher = option.Searcher;
@@ -261,7 +261,7 @@ namespace Wit.GenSoftware.Modular.SearchDevice.Windows
         /// </summary>
         private void SetBuad()
         {
-            WitSensorOption option = WitApplication.NowMode;
+            WitProductOption option = WitApplication.NowMode;
 
             // 如果项目默认的波特率在搜索队列中，那么把默认波特率放到前面来
             int defaultBuad = option.ConnectionOption.SerialPortOption.DefaultBaud;

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using Wit.SDK.Modular.Language.Entity;
-using Wit.SDK.Modular.Language.LanguageType;
-using Wit.SDK.Modular.Language.Xml;
 using Wit.SDK.Modular.Sensor.Device.Entity;
 using Wit.SDK.Modular.Sensor.Modular.DataProcessor.Context;
 using Wit.IxtaNex.Core.Context;

@@ -10,8 +10,6 @@ using System.Threading;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 using Wit.SDK.Modular.Sensor.Utils;
-using Wit.SDK.Modular.Language.Xml;
-using Wit.SDK.Modular.Language.LanguageType;
 using Wit.SDK.Modular.Language.Entity;
 
 namespace Wit.IxtaNex.Core.Modular.SearchDevice.Windows

@@ -1,0 +1,133 @@
+// Stand-in for the maker's device-panel library (Wit.Searcher.Wpf): choose the product, list the devices and open or close them.
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using Wit.SDK.Modular.Sensor.Device;
+using Wit.SDK.Modular.Sensor.Device.Entity;
+using Wit.SDK.Modular.Sensor.Modular.Connector.Entity;
+using Wit.SDK.Modular.Sensor.Modular.Searcher.Entity;
+using Wit.Searcher.Wpf.Manager.Entity;
+using Wit.Searcher.Wpf.Searcher.Search.Entity;
+using SdkDeviceManager = Wit.SDK.Modular.Sensor.DeviceManager.DeviceManager;
+
+namespace Wit.Searcher.Wpf.Searcher.Search.Entity
+{
+    /// <summary>Marks a product mode that finds its devices itself.</summary>
+    public class FinderContextOption
+    {
+    }
+}
+
+namespace Wit.Searcher.Wpf.Manager.Entity
+{
+    public class SearcherControlOption
+    {
+        public string SelectedProduct { get; set; }
+        public List<string> ProductList { get; set; }
+        public SearcherOption SearcherOption { get; set; }
+        public ConnectionOption ConnectionOption { get; set; }
+        public DeviceOption DeviceOption { get; set; }
+    }
+
+    public class FinderControlOption
+    {
+        public string SelectedProduct { get; set; }
+        public List<string> ProductList { get; set; }
+        public FinderContextOption FinderContextOption { get; set; }
+    }
+}
+
+namespace Wit.Searcher.Wpf.Manager
+{
+    /// <summary>
+    /// Product choice on top, the devices of the device manager below, each with an open or
+    /// close button.
+    /// </summary>
+    public class SearcherControl : UserControl, IDisposable
+    {
+        public delegate void ChangeProductEvent(string productName);
+        public event ChangeProductEvent OnChangeProduct;
+
+        private readonly ComboBox productBox = new ComboBox() { Margin = new Thickness(4) };
+        private readonly StackPanel devicePanel = new StackPanel();
+        private readonly SdkDeviceManager deviceManager = SdkDeviceManager.GetInstance();
+
+        public SearcherControl()
+        {
+            StackPanel root = new StackPanel();
+            root.Children.Add(productBox);
+            root.Children.Add(devicePanel);
+            Content = root;
+            productBox.SelectionChanged += (s, e) =>
+            {
+                if (IsLoaded && productBox.SelectedItem is string name) OnChangeProduct?.Invoke(name);
+            };
+            deviceManager.OnAppendDevice += Refresh;
+            deviceManager.OnOpenDevice += Refresh;
+            deviceManager.OnCloseDevice += Refresh;
+        }
+
+        protected void LoadProducts(string selectedProduct, List<string> productList)
+        {
+            productBox.ItemsSource = productList;
+            productBox.SelectedItem = selectedProduct;
+            Refresh(null);
+        }
+
+        public void LoadData(SearcherControlOption option)
+        {
+            LoadProducts(option.SelectedProduct, option.ProductList);
+        }
+
+        private void Refresh(DeviceModel changed)
+        {
+            Dispatcher.BeginInvoke(new Action(() =>
+            {
+                devicePanel.Children.Clear();
+                foreach (DeviceModel deviceModel in deviceManager.DeviceModels.ToArray())
+                {
+                    Button button = new Button() { Content = (deviceModel.IsOpen ? "■ " : "▶ ") + deviceModel.DeviceName, Margin = new Thickness(4) };
+                    button.Click += (s, e) =>
+                    {
+                        try
+                        {
+                            if (deviceModel.IsOpen) deviceManager.CloseDevice(deviceModel);
+                            else deviceManager.OpenDevice(deviceModel);
+                        }
+                        catch (Exception ex)
+                        {
+                            MessageBox.Show(ex.Message);
+                        }
+                    };
+                    devicePanel.Children.Add(button);
+                }
+            }));
+        }
+
+        public void Dispose()
+        {
+            deviceManager.OnAppendDevice -= Refresh;
+            deviceManager.OnOpenDevice -= Refresh;
+            deviceManager.OnCloseDevice -= Refresh;
+        }
+    }
+
+    /// <summary>
+    /// The panel of a product mode that finds its devices itself.
+    /// </summary>
+    public class FinderControl : SearcherControl
+    {
+        public void LoadData(FinderControlOption option)
+        {
+            LoadProducts(option.SelectedProduct, option.ProductList);
+        }
+
+        /// <summary>
+        /// Nothing to start when no device was found.
+        /// </summary>
+        public void NoDeviceFinderStart()
+        {
+        }
+    }
+}
