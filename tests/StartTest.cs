@@ -16,8 +16,7 @@ namespace Wit.IxtaNex.Tests
         [Fact]
         public void StartPicksLastModelAndLanguage()
         {
-            WitApplication.ApplicationConfigDir = TestDirs.NewDir();
-            WitApplication.Init();
+            TestDirs.FreshStart();
             Assert.True(WitApplication.SPModeList.Count >= 4);
             Assert.Equal(WitApplication.SPModeList[0], WitApplication.NowMode.Model);
             Assert.Equal("zh-CN", Thread.CurrentThread.CurrentUICulture.Name);
@@ -41,6 +40,16 @@ namespace Wit.IxtaNex.Tests
             string dir = Path.Combine(Path.GetTempPath(), "ixtanex-" + Path.GetRandomFileName()) + Path.DirectorySeparatorChar;
             Directory.CreateDirectory(dir);
             return dir;
+        }
+
+        /// <summary>
+        /// Starts again on a fresh config folder: first mode, Chinese texts, empty record folder.
+        /// </summary>
+        public static void FreshStart()
+        {
+            WitApplication.ApplicationConfigDir = NewDir();
+            WitApplication.RecordDir = NewDir();
+            WitApplication.Init();
         }
     }
 }

@@ -34,7 +34,7 @@ namespace Wit.IxtaNex.Modular.Device
         static DeviceManager DeviceManager = DeviceManager.GetInstance();
         /// <summary>
         /// True when an open device on the same port already has this Modbus ID; the ID is compared
-        /// as uppercase hex without padding, e.g. 0x50 becomes "50".
+        /// as the decimal text that OpenDevice stores, e.g. 0x50 becomes "80".
         /// </summary>
         static private bool GetExistModbusId(string portName, short mudbusid)
         {
@@ -49,7 +49,7 @@ namespace Wit.IxtaNex.Modular.Device
 
                     // Only serial connectors are compared, so devices on other connector types
                     // never count as duplicates.
-                    if (portName.Equals(M_SPConnector.SerialPortConfig.PortName) && mudbusid.ToString("X").Equals(DeviceManager.DeviceModels[i].GetDeviceData("ADDR")))
+                    if (portName.Equals(M_SPConnector.SerialPortConfig.PortName) && mudbusid.ToString().Equals(DeviceManager.DeviceModels[i].GetDeviceData("ADDR")))
                     {
                         ExistModbusId = true;
                         break;
@@ -275,8 +275,8 @@ namespace Wit.IxtaNex.Modular.Device
                 string modbusDeviceName = inPortName + "," + inBaud.ToString() + "," + modbusid.ToString("x");
                 DeviceModel deviceModel = DeviceModelFactory.CreateDeviceModel(modbusDeviceName, modbusDeviceName, DeviceOption);
                 deviceModel.Connector = coreConnector;
-                // ADDR is stored in decimal here while the duplicate check compares against hex,
-                // so for IDs of 10 or more the two forms differ (0x50 is stored as "80").
+                // ADDR is stored in decimal, the form the duplicate check compares (0x50 is stored
+                // as "80").
                 deviceModel.SetDeviceData("ADDR", modbusid.ToString());
 
                 return deviceModel;

@@ -16,16 +16,13 @@ namespace Wit.IxtaNex.Core.Modular.SoftConfig
         }
         
         /// <summary>
-        /// The track bar stops at 1000 while this box goes up to 10000. So the bar is only moved
-        /// while it sits below its own maximum.
+        /// The track bar stops at 1000 while this box goes up to 10000. So the bar stays at its
+        /// maximum for any larger value.
         /// </summary>
         private void autoReadIntervalNumericUpDown_ValueChanged(object sender, EventArgs e)
         {
             DataProcessorContext.AutoReadInterval = (int)autoReadIntervalNumericUpDown.Value;
-            if(autoReadIntervalTrackBar.Value < autoReadIntervalTrackBar.Maximum)
-            {
-                autoReadIntervalTrackBar.Value = (int)autoReadIntervalNumericUpDown.Value;
-            }
+            autoReadIntervalTrackBar.Value = Math.Min((int)autoReadIntervalNumericUpDown.Value, autoReadIntervalTrackBar.Maximum);
         }
         /// <summary>
         /// Setting the box raises its ValueChanged, which writes the same interval again. Assigning
@@ -51,7 +48,7 @@ namespace Wit.IxtaNex.Core.Modular.SoftConfig
         Lang deleteTips = new Lang() { ZHCN = "删除", EN = "delete" };
         private void FrmSetting_Load(object sender, EventArgs e)
         {
-            autoReadIntervalTrackBar.Value = DataProcessorContext.AutoReadInterval;
+            autoReadIntervalTrackBar.Value = Math.Min(DataProcessorContext.AutoReadInterval, autoReadIntervalTrackBar.Maximum);
             autoReadIntervalNumericUpDown.Value = DataProcessorContext.AutoReadInterval;
 
             Delete.Text = deleteTips.ToString();

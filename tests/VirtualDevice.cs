@@ -1,0 +1,37 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Wit.IxtaNex.Tests
+{
+    /// <summary>
+    /// Runs the virtual serial device of stubs/VirtualDevice at a port name for one test.
+    /// </summary>
+    public sealed class VirtualDevice : IDisposable
+    {
+        public const string PortName = "/dev/ttyUSB9";
+        private readonly Process process;
+
+        public VirtualDevice(params string[] args)
+        {
+            ProcessStartInfo info = new ProcessStartInfo(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "vdev"), PortName + " " + string.Join(" ", args))
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+            };
+            info.EnvironmentVariables.Remove("LD_PRELOAD");
+            process = Process.Start(info);
+            process.StandardOutput.ReadLine();
+        }
+
+        public void Dispose()
+        {
+            process.Kill();
+            process.WaitForExit();
+            File.Delete(PortName);
+        }
+    }
+}
