@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.IO.Ports;
+using System.Threading;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -25,6 +27,20 @@ namespace Wit.IxtaNex.Tests
             info.EnvironmentVariables.Remove("LD_PRELOAD");
             process = Process.Start(info);
             process.StandardOutput.ReadLine();
+        }
+
+        /// <summary>
+        /// Sends a command at the rate and gives the answer.
+        /// </summary>
+        public static string Ask(int baud, string command)
+        {
+            using (SerialPort port = new SerialPort(PortName, baud))
+            {
+                port.Open();
+                port.Write(command);
+                Thread.Sleep(300);
+                return port.ReadExisting();
+            }
         }
 
         public void Dispose()

@@ -5,6 +5,10 @@
  *                                       register reads FF AA 27 reg 00 answered with 55 5F frames
  *   vdev LINK modbus BAUD ADDR [VERSION] Modbus sensor: read requests (function 3) to ADDR or
  *                                       0xFF answered from ADDR
+ *   vdev LINK ble BAUD FORM             Bluetooth 2.0 module driven by AT commands without line
+ *                                       end (a pause ends a command); FORM 0 reads "AT+BAUD" and
+ *                                       writes "AT+NAMExyz", FORM 1 reads "AT+BAUD=?" and writes
+ *                                       "AT+NAME=xyz" and leaves a bare "AT+BAUD" unanswered
  *   vdev LINK silent BAUD               a port with nothing on it
  *
  * At another rate a streaming sensor is seen as noise and requests are not understood.
@@ -28,6 +32,11 @@ static int own_baud, addr = 0x50, tick;
 static short regs[256];
 static unsigned char in_buf[4096];
 static int in_len;
+static long last_input;
+static int ble_form, ble_master;
+static char ble_parity[8] = "NONE", ble_name[64] = "IMU-BLE", ble_pin[16] = "1234";
+/* Form-0 baud codes: code n is the n-th rate. */
+static const int ble_bauds[] = {1200, 2400, 4800, 9600, 19200, 38400, 57600, 115200, 230400, 460800, 921600, 1382400};
 
 static const struct { speed_t speed; int baud; } speeds[] = {
     {B1200, 1200}, {B2400, 2400}, {B4800, 4800}, {B9600, 9600}, {B19200, 19200}, {B38400, 38400},
@@ -133,6 +142,84 @@ static void handle_modbus(void)
     }
 }
 
+static void reply_text(const char *text)
+{
+    send_bytes((const unsigned char *)text, strlen(text));
+}
+
+static void reply_value(const char *name, const char *value)
+{
+    char text[128];
+    snprintf(text, sizeof text, "+%s=%s\r\n", name, value);
+    reply_text(text);
+}
+
+/* One AT command: a read answers "+NAME=value", a write answers "OK" and changes the state;
+ * a new rate takes effect after the answer. */
+static void handle_ble_command(char *cmd)
+{
+    if (strcmp(cmd, "AT") == 0) { reply_text("OK\r\n"); return; }
+    if (strncmp(cmd, "AT+", 3) != 0) return;
+    char *body = cmd + 3;
+    static const char *names[] = {"BAUD", "ROLE", "NAME", "PIN", "VERSION", "CLEAR", "PN", "PE", "PO"};
+    const char *name = NULL;
+    for (size_t i = 0; i < sizeof names / sizeof names[0]; i++)
+        if (strncmp(body, names[i], strlen(names[i])) == 0) { name = names[i]; break; }
+    if (!name) return;
+    char *value = body + strlen(name);
+    int read;
+    if (ble_form == 1) {
+        if (*value != '=') return;
+        value++;
+        read = strcmp(value, "?") == 0;
+    } else {
+        if (*value == '=') value++;
+        read = *value == 0;
+    }
+    char text[64];
+    if (strcmp(name, "PN") == 0 || strcmp(name, "PE") == 0 || strcmp(name, "PO") == 0) {
+        if (ble_form == 1) return;
+        strcpy(ble_parity, name[1] == 'N' ? "NONE" : name[1] == 'E' ? "EVEN" : "ODD");
+        reply_text("OK\r\n");
+    } else if (strcmp(name, "BAUD") == 0) {
+        if (read) {
+            snprintf(text, sizeof text, "%d,%s", own_baud, ble_parity);
+            reply_value(name, text);
+            return;
+        }
+        int baud;
+        if (ble_form == 0) {
+            int code = (int)strtol(value, NULL, 16);
+            if (code < 1 || code > 12) return;
+            baud = ble_bauds[code - 1];
+        } else {
+            baud = atoi(value);
+            char *comma = strchr(value, ',');
+            if (comma) strcpy(ble_parity, comma[1] == 'E' ? "EVEN" : comma[1] == 'O' ? "ODD" : "NONE");
+        }
+        reply_text("OK\r\n");
+        tcdrain(master_fd);
+        usleep(20000);
+        own_baud = baud;
+    } else if (strcmp(name, "ROLE") == 0) {
+        if (read) { reply_value(name, ble_master ? "SppMaster" : "SppSlave"); return; }
+        ble_master = *value == 'M';
+        reply_text("OK\r\n");
+    } else if (strcmp(name, "NAME") == 0) {
+        if (read) { reply_value(name, ble_name); return; }
+        snprintf(ble_name, sizeof ble_name, "%s", value);
+        reply_text("OK\r\n");
+    } else if (strcmp(name, "PIN") == 0) {
+        if (read) { reply_value(name, ble_pin); return; }
+        snprintf(ble_pin, sizeof ble_pin, "%s", value);
+        reply_text("OK\r\n");
+    } else if (strcmp(name, "VERSION") == 0) {
+        reply_value(name, "2.0");
+    } else {
+        reply_text("OK\r\n");
+    }
+}
+
 static void on_exit_signal(int sig)
 {
     unlink(link_path);
@@ -142,7 +229,7 @@ static void on_exit_signal(int sig)
 int main(int argc, char **argv)
 {
     if (argc < 4) {
-        fprintf(stderr, "usage: vdev LINK wit|modbus|silent BAUD [ADDR] [VERSION]\n");
+        fprintf(stderr, "usage: vdev LINK wit|modbus|ble|silent BAUD [ADDR|FORM] [VERSION]\n");
         return 2;
     }
     link_path = argv[1];
@@ -150,6 +237,7 @@ int main(int argc, char **argv)
     own_baud = atoi(argv[3]);
     int next = 4;
     if (strcmp(kind, "modbus") == 0 && argc > next) addr = (int)strtol(argv[next++], NULL, 0);
+    if (strcmp(kind, "ble") == 0 && argc > next) ble_form = atoi(argv[next++]);
     regs[0x2E] = argc > next ? (short)strtol(argv[next], NULL, 0) : 0;
     update_regs();
 
@@ -177,13 +265,18 @@ int main(int argc, char **argv)
         if (p.revents & POLLHUP) { usleep(10000); in_len = 0; continue; }
         int matched = app_baud() == own_baud;
         if (p.revents & POLLIN) {
-            int n = read(master_fd, in_buf + in_len, sizeof in_buf - in_len);
-            if (n > 0) in_len += n;
+            int n = read(master_fd, in_buf + in_len, sizeof in_buf - 1 - in_len);
+            if (n > 0) { in_len += n; last_input = now_ms(); }
             if (!matched) in_len = 0;
             else if (strcmp(kind, "wit") == 0) handle_wit();
             else if (strcmp(kind, "modbus") == 0) handle_modbus();
-            else in_len = 0;
-            if (in_len == (int)sizeof in_buf) in_len = 0;
+            else if (strcmp(kind, "ble") != 0) in_len = 0;
+            if (in_len == (int)sizeof in_buf - 1) in_len = 0;
+        }
+        if (strcmp(kind, "ble") == 0 && in_len > 0 && now_ms() - last_input >= 30) {
+            in_buf[in_len] = 0;
+            in_len = 0;
+            if (matched) handle_ble_command((char *)in_buf);
         }
         if (now_ms() - last_send >= 50) {
             last_send = now_ms();

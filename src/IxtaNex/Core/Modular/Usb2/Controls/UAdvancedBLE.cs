@@ -437,6 +437,9 @@ namespace Wit.IxtaNex.Core.Modular.Usb2.Controls
                         serialPorts[curIndex].iTypte = 1;
                     else
                         serialPorts[curIndex].iTypte = 0;
+                    // The answer to this probe is dropped, so that it does not run into the
+                    // answer of the first read below.
+                    serialPorts[curIndex].serialPort.DiscardInBuffer();
                 }
                 AcceptMessage("00", SearchSuccessTips.ToString());
             }
