@@ -3,6 +3,7 @@ using System.IO;
 using System.Threading;
 using Wit.IxtaNex.Core.Context;
 using Wit.SDK.Modular.Language.Emuns;
+using Wit.SDK.Modular.Sensor.DeviceManager;
 using Xunit;
 
 namespace Wit.IxtaNex.Tests
@@ -50,6 +51,7 @@ namespace Wit.IxtaNex.Tests
             WitApplication.ApplicationConfigDir = NewDir();
             WitApplication.RecordDir = NewDir();
             WitApplication.Init();
+            DeviceManager.GetInstance().ClearDevice();
         }
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for the maker's SDK connectors (Wit.SDK.Modular.Sensor.Modular.Connector): a serial port shared by the devices on it.
 using System;
 using System.IO.Ports;
+using System.Threading;
 using Wit.Framework.Communicate.Serial.Entity;
 
 namespace Wit.Framework.Communicate.Serial.Entity
@@ -67,8 +68,8 @@ namespace Wit.SDK.Modular.Sensor.Modular.Connector.Role
     using Wit.SDK.Modular.Sensor.Modular.Connector.Interface;
 
     /// <summary>
-    /// A connector over a System.IO.Ports.SerialPort made from its config. Received bytes go to
-    /// every listener of OnReceiveData.
+    /// A connector over a System.IO.Ports.SerialPort made from its config. While the port is
+    /// open a reader thread hands the received bytes to every listener of OnReceiveData.
     /// </summary>
     public class SPConnector : IConnector
     {
@@ -81,7 +82,6 @@ namespace Wit.SDK.Modular.Sensor.Modular.Connector.Role
         {
             SerialPortConfig = serialPortConfig;
             SerialPort = new SerialPort(serialPortConfig.PortName, serialPortConfig.BaudRate);
-            SerialPort.DataReceived += SerialPort_DataReceived;
         }
 
         public bool IsOpen => SerialPort.IsOpen;
@@ -96,6 +96,7 @@ namespace Wit.SDK.Modular.Sensor.Modular.Connector.Role
             SerialPort.BaudRate = SerialPortConfig.BaudRate;
             SerialPort.DtrEnable = SerialPortConfig.DTREnable;
             SerialPort.Open();
+            new Thread(ReadThread) { IsBackground = true }.Start(SerialPort);
         }
 
         public void Close()
@@ -116,16 +117,24 @@ namespace Wit.SDK.Modular.Sensor.Modular.Connector.Role
             return SerialPortConfig;
         }
 
-        private void SerialPort_DataReceived(object sender, SerialDataReceivedEventArgs e)
+        private void ReadThread(object port)
         {
+            SerialPort serialPort = (SerialPort)port;
             try
             {
-                int count = SerialPort.BytesToRead;
-                if (count <= 0) return;
-                byte[] data = new byte[count];
-                int read = SerialPort.Read(data, 0, count);
-                if (read < count) Array.Resize(ref data, read);
-                OnReceiveData?.Invoke(data);
+                while (serialPort.IsOpen)
+                {
+                    int count = serialPort.BytesToRead;
+                    if (count <= 0)
+                    {
+                        Thread.Sleep(5);
+                        continue;
+                    }
+                    byte[] data = new byte[count];
+                    int read = serialPort.Read(data, 0, count);
+                    if (read < count) Array.Resize(ref data, read);
+                    OnReceiveData?.Invoke(data);
+                }
             }
             catch (Exception ex)
             {

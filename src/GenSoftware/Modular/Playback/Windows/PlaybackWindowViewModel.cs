@@ -207,14 +207,15 @@ namespace Wit.GenSoftware.Modular.Playback.Windows
                 // Integer milliseconds per row: 10 gives 100 ms. PlaySpeed must not be 0.
                 Thread.Sleep(1000 / PlaySpeed);
 
-                // At the end the index resets to 0 and IsPlaying is cleared, but this pass still
-                // goes on and applies row 0 once more.
+                // At the end the index resets to 0, IsPlaying is cleared and the pass ends, so the
+                // end message stays and the next play starts at row 0.
                 if (PlayDataIndex >= playbackInfo.DataCount)
                 {
                     Msg = PlayEnd.ToString();
                     ControlBtn = playText;
                     PlayDataIndex = 0;
                     IsPlaying = false;
+                    break;
                 }
                 Dictionary<string, DeviceModel> PlaybackDeviceModels = playbackInfo.PlaybackDeviceModels;
 

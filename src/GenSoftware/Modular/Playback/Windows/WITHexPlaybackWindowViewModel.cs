@@ -215,14 +215,15 @@ namespace Wit.GenSoftware.Modular.Playback.Windows
                 // anything above 1000 gives 0. PlaySpeed must not be 0.
                 Thread.Sleep(1000 / PlaySpeed);
 
-                // At the end the index goes back to 0 and IsPlaying is cleared. The rest of this
-                // pass still runs, so row 0 is sent once more before the loop exits.
+                // At the end the index goes back to 0, IsPlaying is cleared and the pass ends, so
+                // the end message stays and the next play starts at row 0.
                 if (PlayDataIndex >= playbackInfo.DataCount)
                 {
                     Msg = PlayEndTips.ToString();
                     ControlBtn = playText;
                     PlayDataIndex = 0;
                     IsPlaying = false;
+                    break;
                 }
 
                 byte[] data = playbackInfo.GetRowData(PlayDataIndex);

@@ -351,7 +351,7 @@ namespace Wit.IxtaNex.Core.Modular.Playback.Entity
                         }
                     }
 
-                    sb.AppendLine(string.Format("{0}\t{1}\t{2}\t{3}\t{4}\t{5}\t{6}\t{7}\t{8}\t{9}\t{10}\t{11}\t{12}\t{13}\t{14}\t{15}\t{16}\t{17}\t{18}\t{19}\t{20}\t{21}", 0x50, time, AccData[0].ToString("f3"), AccData[1].ToString("f3"), AccData[2].ToString("f3"), WsData[0].ToString("f3"), WsData[1].ToString("f3"), WsData[2].ToString("f3"), AngData[0].ToString("f2"), AngData[1].ToString("f2"), AngData[2].ToString("f2"), WsData[3], MsgData[0], MsgData[1], MsgData[2], (Longitude / 10000000.0).ToString("f6"), (Latitude / 10000000.0).ToString("f6"), Wvelocity, Nvelocity, yaw, hPa, altitude));
+                    sb.AppendLine(string.Format("{0}\t{1}\t{2}\t{3}\t{4}\t{5}\t{6}\t{7}\t{8}\t{9}\t{10}\t{11}\t{12}\t{13}\t{14}\t{15}\t{16}\t{17}\t{18}\t{19}\t{20}\t{21}", 0x50, time, AccData[0].ToString("f3"), AccData[1].ToString("f3"), AccData[2].ToString("f3"), WsData[0].ToString("f3"), WsData[1].ToString("f3"), WsData[2].ToString("f3"), AngData[0].ToString("f2"), AngData[1].ToString("f2"), AngData[2].ToString("f2"), T.ToString("f2"), MsgData[0], MsgData[1], MsgData[2], (Longitude / 10000000.0).ToString("f6"), (Latitude / 10000000.0).ToString("f6"), Wvelocity, Nvelocity, yaw, hPa, altitude));
                 }
                 // Any existing file is overwritten. Any exception makes the method return false.
                 File.WriteAllText(transFileName, sb.ToString());
