@@ -41,15 +41,23 @@ namespace Wit.Searcher.Wpf.Manager.Entity
 namespace Wit.Searcher.Wpf.Manager
 {
     /// <summary>
-    /// Product choice on top, the devices of the device manager below, each with an open or
-    /// close button.
+    /// Product choice on top, then port, baud, address and CAN baud of a device to add, then the
+    /// devices of the device manager, each with an open or close button. Adding and opening are
+    /// handed to the program through OnAppendDevice and OnToggleDevice.
     /// </summary>
     public class SearcherControl : UserControl, IDisposable
     {
         public delegate void ChangeProductEvent(string productName);
         public event ChangeProductEvent OnChangeProduct;
 
+        public delegate void AppendDeviceEvent(string portName, int baud, string modbusId, int canBaud);
+        public event AppendDeviceEvent OnAppendDevice;
+
+        public delegate void ToggleDeviceEvent(DeviceModel deviceModel);
+        public event ToggleDeviceEvent OnToggleDevice;
+
         private readonly ComboBox productBox = new ComboBox() { Margin = new Thickness(4) };
+        private readonly WrapPanel connectPanel = new WrapPanel();
         private readonly StackPanel devicePanel = new StackPanel();
         private readonly SdkDeviceManager deviceManager = SdkDeviceManager.GetInstance();
 
@@ -57,6 +65,7 @@ namespace Wit.Searcher.Wpf.Manager
         {
             StackPanel root = new StackPanel();
             root.Children.Add(productBox);
+            root.Children.Add(connectPanel);
             root.Children.Add(devicePanel);
             Content = root;
             productBox.SelectionChanged += (s, e) =>
@@ -78,6 +87,15 @@ namespace Wit.Searcher.Wpf.Manager
         public void LoadData(SearcherControlOption option)
         {
             LoadProducts(option.SelectedProduct, option.ProductList);
+            ConnectionOption connection = option.ConnectionOption;
+            ComboBox portBox = new ComboBox() { ItemsSource = System.IO.Ports.SerialPort.GetPortNames(), Width = 110, Margin = new Thickness(4), ToolTip = "Port" };
+            ComboBox baudBox = new ComboBox() { ItemsSource = option.SearcherOption.Bauds, IsEditable = true, Text = connection.SerialPortOption.DefaultBaud.ToString(), Width = 90, Margin = new Thickness(4), ToolTip = "Baud" };
+            TextBox addrBox = new TextBox() { Text = "0x" + connection.DefaultId.ToString("X2"), Width = 50, Margin = new Thickness(4), ToolTip = "Address", Visibility = connection.IsMulti ? Visibility.Visible : Visibility.Collapsed };
+            ComboBox canBaudBox = new ComboBox() { ItemsSource = new[] { 125000, 250000, 500000, 1000000 }, IsEditable = true, Width = 90, Margin = new Thickness(4), ToolTip = "CAN baud", Visibility = connection.canOption.IsCan ? Visibility.Visible : Visibility.Collapsed };
+            Button addButton = new Button() { Content = "+", Width = 30, Margin = new Thickness(4) };
+            addButton.Click += (s, e) => OnAppendDevice?.Invoke(portBox.Text, int.TryParse(baudBox.Text, out int baud) ? baud : 0, addrBox.Text, int.TryParse(canBaudBox.Text, out int canBaud) ? canBaud : 0);
+            connectPanel.Children.Clear();
+            foreach (UIElement element in new UIElement[] { portBox, baudBox, addrBox, canBaudBox, addButton }) connectPanel.Children.Add(element);
         }
 
         private void Refresh(DeviceModel changed)
@@ -90,6 +108,11 @@ namespace Wit.Searcher.Wpf.Manager
                     Button button = new Button() { Content = (deviceModel.IsOpen ? "■ " : "▶ ") + deviceModel.DeviceName, Margin = new Thickness(4) };
                     button.Click += (s, e) =>
                     {
+                        if (OnToggleDevice != null)
+                        {
+                            OnToggleDevice(deviceModel);
+                            return;
+                        }
                         try
                         {
                             if (deviceModel.IsOpen) deviceManager.CloseDevice(deviceModel);

@@ -135,6 +135,7 @@ namespace Wit.IxtaNex.Core.Services
             // or the caller having hooked it already.
             finderControl.OnChangeProduct -= new FinderControl.ChangeProductEvent(ChangeModel);
             finderControl.OnChangeProduct += new FinderControl.ChangeProductEvent(ChangeModel);
+            finderControl.OnToggleDevice += new FinderControl.ToggleDeviceEvent(ToggleDevice);
             // The grid is cleared first so it only ever holds the one active device panel.
             MainWindow.DeviceMngGrid.Children.Clear();
             MainWindow.DeviceMngGrid.Children.Add(finderControl);
@@ -153,6 +154,10 @@ namespace Wit.IxtaNex.Core.Services
             });
             searcherControl.OnChangeProduct -= new SearcherControl.ChangeProductEvent(ChangeModel);
             searcherControl.OnChangeProduct += new SearcherControl.ChangeProductEvent(ChangeModel);
+            // The panel's add and open buttons connect devices through OpenDeviceUtils and the
+            // device manager, with their input checks and error messages.
+            searcherControl.OnAppendDevice += new SearcherControl.AppendDeviceEvent(AppendDevice);
+            searcherControl.OnToggleDevice += new SearcherControl.ToggleDeviceEvent(ToggleDevice);
             MainWindow.DeviceMngGrid.Children.Clear();
             MainWindow.DeviceMngGrid.Children.Add(searcherControl);
         }

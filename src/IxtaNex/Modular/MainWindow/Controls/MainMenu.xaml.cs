@@ -138,11 +138,13 @@ namespace Wit.IxtaNex.Modular.MainWindow.Controls
                 {
                     ViewModel.RecorderVM.Start();
                     ViewModel.MainWindow.RecordStatusBraItem.Visibility = Visibility.Visible;
+                    RecordMenuItem.Header = EndRecordTips.ToString();
                 }
                 else
                 {
                     ViewModel.RecorderVM.Stop();
                     ViewModel.MainWindow.RecordStatusBraItem.Visibility = Visibility.Hidden;
+                    RecordMenuItem.Header = StartRecordTips.ToString();
                 }
             };
             // Dispatcher.Invoke lets this be called from non-UI threads, such as a broadcast
