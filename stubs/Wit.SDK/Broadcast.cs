@@ -7,22 +7,14 @@ namespace Wit.SDK.Modular.Broadcast.Entity
     /// <summary>
     /// Named values carried by a broadcast.
     /// </summary>
-    public class BroadcastParameter
+    public class BroadcastParameter : Dictionary<string, object>
     {
-        private readonly Dictionary<string, object> values = new Dictionary<string, object>();
-
-        public BroadcastParameter Put(string key, object value)
-        {
-            values[key] = value;
-            return this;
-        }
-
         /// <summary>
         /// A missing key gives null.
         /// </summary>
         public string GetString(string key)
         {
-            return values.TryGetValue(key, out object value) ? value?.ToString() : null;
+            return TryGetValue(key, out object value) ? value?.ToString() : null;
         }
     }
 }

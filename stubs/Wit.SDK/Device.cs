@@ -198,7 +198,7 @@ namespace Wit.SDK.Modular.Sensor.Device
         /// Sends one command. A hex Modbus command is given without address and CRC; the device
         /// adds its own address and the CRC.
         /// </summary>
-        public void SendCmd(CmdBean cmd)
+        private void SendCmd(CmdBean cmd)
         {
             byte[] data;
             if (cmd.sendHex)

@@ -25,18 +25,14 @@ namespace Wit.SDK.Modular.Language
         public static LanguageType LanguageType { get; set; } = LanguageType.ZHCN;
 
         /// <summary>
-        /// Folder the language files are read from.
+        /// The texts are held by Lang itself, so there are no language files to read.
         /// </summary>
-        public static string LanguageDir { get; private set; }
-
         public static void Init(string languageDir)
         {
-            LanguageDir = languageDir;
         }
 
         public static void Init(string languageDir, LanguageType languageType)
         {
-            LanguageDir = languageDir;
             LanguageType = languageType;
         }
     }

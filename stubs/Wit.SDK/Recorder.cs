@@ -55,8 +55,6 @@ namespace Wit.SDK.Modular.Sensor.Modular.Recorder.Interface
 
         public RecordConfig GetRecordConfig() => recordConfig;
 
-        public bool Recording => stream != null;
-
         public void Init(string recordDir, string model, List<DeviceModel> deviceModels)
         {
             this.recordDir = recordDir;
