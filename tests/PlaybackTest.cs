@@ -2,11 +2,11 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Windows.Forms;
 using Wit.GenSoftware.Modular.Playback.Utils;
 using Wit.GenSoftware.Modular.Playback.Windows;
 using Wit.IxtaNex.Core.Context;
 using Wit.IxtaNex.Core.Modular.Playback.Entity;
-using Wit.IxtaNex.Modular.Playback.Raw;
 using Wit.SDK.Modular.Sensor.Device;
 using Wit.SDK.Modular.Sensor.Device.Utils;
 using Wit.SDK.Modular.Sensor.Modular.Recorder.Role;
@@ -118,18 +118,29 @@ namespace Wit.IxtaNex.Tests
         }
 
         [Fact]
-        public void RawTransferLeavesNewRecordingOfDecodedData()
+        public void RawCaptureChosenWithNoSavedFileIsTransferredWhole()
         {
             TestDirs.FreshStart();
             byte[] capture = Enumerable.Range(0, 20).SelectMany(i => Frames.Group()).ToArray();
-            RawPlaybackInfo info = new RawPlaybackInfo(WriteFile("capture.dat", capture));
-            info.GetFileCount();
-            info.GetDeviceModel();
-            info.StartRecord();
-            for (int i = 0; i < capture.Length; i += 100) info.deviceModel.OnDataReceived(capture.Skip(i).Take(100).ToArray());
-            info.StopRecord();
+            string path = WriteFile("capture.dat", capture);
+            WitRawPlaybackWindowViewModel viewModel = new WitRawPlaybackWindowViewModel();
+            viewModel.LoadPlayFile();
+            Assert.False(viewModel.isCheck);
+            // What ChooseFile does with the file its dialog gives.
+            viewModel.PlayFilePath = path;
+            viewModel.playbackInfo.filename = path;
+            viewModel.playbackInfo.GetFileCount();
+            viewModel.isCheck = true;
+            // A paused play leaves its offset.
+            viewModel.count = capture.Length / 2;
 
-            Assert.Equal(capture.Length, info.DataCount);
+            Timer timer = new Timer() { Interval = 200 };
+            timer.Tick += (s, e) => { foreach (Form form in Application.OpenForms.Cast<Form>().ToArray()) form.Close(); };
+            timer.Start();
+            viewModel.GetType().GetMethod("Unloading", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(viewModel, null);
+            timer.Dispose();
+
+            Assert.Equal("转存完成！", viewModel.Msg);
             Assert.Equal(capture, File.ReadAllBytes(Directory.GetFiles(WitApplication.RecordDir, "*.bin").Single()));
             string play = File.ReadAllText(Directory.GetFiles(WitApplication.RecordDir, "*.play").Single());
             Assert.Contains("AccX=8.000", play);

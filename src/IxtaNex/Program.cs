@@ -18,7 +18,8 @@ namespace Wit.IxtaNex
         /// <summary>
         /// Order matters: the first touch of WitApplication loads config, language and mode
         /// before any bean is made, and the application exists before the windows so that they
-        /// find its resources.
+        /// find its resources. The playback window beans are made first, so the main window is
+        /// named the application's main window before it runs.
         /// </summary>
         [STAThread]
         public static void Main()
@@ -27,7 +28,9 @@ namespace Wit.IxtaNex
             App app = new App();
             app.ApplySkin(skinType);
             WitApplication.ApplicationContext = new ApplicationContext(typeof(Program).Assembly);
-            app.Run(WitApplication.ApplicationContext.GetBean<MainWindow>());
+            MainWindow mainWindow = WitApplication.ApplicationContext.GetBean<MainWindow>();
+            app.MainWindow = mainWindow;
+            app.Run(mainWindow);
         }
     }
 }

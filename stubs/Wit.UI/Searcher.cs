@@ -1,21 +1,25 @@
 // Stand-in for the maker's device-panel library (Wit.Searcher.Wpf): choose the product, list the devices and open or close them.
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using Wit.SDK.Modular.Sensor.Device;
 using Wit.SDK.Modular.Sensor.Device.Entity;
 using Wit.SDK.Modular.Sensor.Modular.Connector.Entity;
 using Wit.SDK.Modular.Sensor.Modular.Searcher.Entity;
+using Wit.SDK.Modular.Sensor.Modular.Searcher.Interface;
 using Wit.Searcher.Wpf.Manager.Entity;
 using Wit.Searcher.Wpf.Searcher.Search.Entity;
 using SdkDeviceManager = Wit.SDK.Modular.Sensor.DeviceManager.DeviceManager;
 
 namespace Wit.Searcher.Wpf.Searcher.Search.Entity
 {
-    /// <summary>Marks a product mode that finds its devices itself.</summary>
+    /// <summary>A product mode that finds its devices itself: the mode's searcher and rates.</summary>
     public class FinderContextOption
     {
+        public AbsSearcher Searcher { get; set; }
+        public SearcherOption SearcherOption { get; set; }
     }
 }
 
@@ -128,6 +132,11 @@ namespace Wit.Searcher.Wpf.Manager
             }));
         }
 
+        protected void ToggleDevice(DeviceModel deviceModel)
+        {
+            OnToggleDevice?.Invoke(deviceModel);
+        }
+
         public void Dispose()
         {
             deviceManager.OnAppendDevice -= Refresh;
@@ -141,16 +150,31 @@ namespace Wit.Searcher.Wpf.Manager
     /// </summary>
     public class FinderControl : SearcherControl
     {
+        private FinderContextOption finderContextOption;
+
         public void LoadData(FinderControlOption option)
         {
             LoadProducts(option.SelectedProduct, option.ProductList);
+            finderContextOption = option.FinderContextOption;
         }
 
         /// <summary>
-        /// Nothing to start when no device was found.
+        /// Searches the serial ports with the mode's searcher at its rates, off the UI thread, and
+        /// hands each device found to OnToggleDevice on the UI thread.
         /// </summary>
         public void NoDeviceFinderStart()
         {
+            FinderContextOption context = finderContextOption;
+            if (context == null || context.Searcher.IsSearching()) return;
+            context.SearcherOption.PortNames = System.IO.Ports.SerialPort.GetPortNames();
+            new Thread(() =>
+            {
+                context.Searcher.BeginStart(context.SearcherOption);
+                foreach (DeviceModel deviceModel in context.Searcher.GetResult())
+                {
+                    Dispatcher.BeginInvoke(new Action(() => ToggleDevice(deviceModel)));
+                }
+            }) { IsBackground = true }.Start();
         }
     }
 }

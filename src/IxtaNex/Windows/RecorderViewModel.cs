@@ -29,11 +29,11 @@ namespace Wit.IxtaNex.Windows
 
         /// <summary>
         /// Takes the recorders of the current mode, all enabled; a running record is stopped
-        /// first.
+        /// first, the way the menu stops it, so that the menu and status bar follow.
         /// </summary>
         public void LoadData()
         {
-            if (Recording) Stop();
+            if (Recording) Toggle();
             EnabledRecorderDict = WitApplication.NowMode.RecorderList.OfType<AbsRecorder>().ToDictionary(r => r, r => true);
         }
 

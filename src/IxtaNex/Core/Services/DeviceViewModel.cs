@@ -139,6 +139,7 @@ namespace Wit.IxtaNex.Core.Services
             // The grid is cleared first so it only ever holds the one active device panel.
             MainWindow.DeviceMngGrid.Children.Clear();
             MainWindow.DeviceMngGrid.Children.Add(finderControl);
+            NoDeviceFinderStart();
         }
         private void LoadSearcherControl()
         {

@@ -266,15 +266,16 @@ namespace Wit.GenSoftware.Modular.Playback.Windows
             thread.Start();
         }
         /// <summary>
-        /// A byte offset into the file shared by play and transfer, reset to 0 only when one of
-        /// them reaches the end.
+        /// A byte offset into the file shared by play and transfer, reset to 0 when one of them
+        /// reaches the end; a transfer always starts at 0.
         /// </summary>
         public long count = 0;
         private void PlayThread()
         {
             DeviceModel DeviceModel = playbackInfo.deviceModel;
             // The chunk size is read once per run, and the buffer is sized from it.
-            long tempSpeed = PlaySpeed;
+            int chunkSize = PlaySpeed;
+            long tempSpeed = chunkSize;
 
             using (FileStream InFileStream = new FileStream(PlayFilePath, FileMode.Open, FileAccess.Read))
             {
@@ -282,7 +283,7 @@ namespace Wit.GenSoftware.Modular.Playback.Windows
                 // Seeking to count lets a paused playback resume where it stopped.
                 InFileStream.Seek(count, SeekOrigin.Begin);
                 // 读数据
-                while (IsPlaying == true && InFileStream.Read(data, 0, PlaySpeed) > 0)
+                while (IsPlaying == true && InFileStream.Read(data, 0, chunkSize) > 0)
                 {
                     // The last chunk is trimmed to the remaining bytes. With DataCount 250, count
                     // 200 and a chunk of 100, only 50 bytes are sent.
@@ -301,7 +302,7 @@ namespace Wit.GenSoftware.Modular.Playback.Windows
                     count += tempSpeed;
                     SetProgressBarValue(count, 1);
                     // A trimmed final chunk ends the loop.
-                    if (tempSpeed < PlaySpeed)
+                    if (tempSpeed < chunkSize)
                     {
                         break;
                     }
@@ -344,8 +345,7 @@ namespace Wit.GenSoftware.Modular.Playback.Windows
             openFileDialog.ShowDialog();
             PlayFilePath = openFileDialog.FileName;
 
-            // This reuses the existing playbackInfo, so LoadPlayFile must have created it first.
-            // The device model is not rebuilt here.
+            // This reuses the existing playbackInfo and the device model that LoadPlayFile built.
             playbackInfo.filename = PlayFilePath;
             try
             {
@@ -367,13 +367,14 @@ namespace Wit.GenSoftware.Modular.Playback.Windows
         /// </summary>
         public void LoadPlayFile()
         {
-            // A new info object is made for the path and its device model is built. On failure
+            // A new info object is made for the path and its device model is built before the size
+            // read, so a file chosen later has a device even when no saved file loads. On failure
             // isCheck keeps its previous value.
             playbackInfo = new RawPlaybackInfo(PlayFilePath);
             try
             {
-                playbackInfo.GetFileCount();
                 playbackInfo.GetDeviceModel();
+                playbackInfo.GetFileCount();
                 Msg = LoadReadeyTips.ToString();
                 isCheck = true;
             }
@@ -408,6 +409,7 @@ namespace Wit.GenSoftware.Modular.Playback.Windows
             // Recording starts before the first chunk is fed so none of the data is lost.
             // StopRecord runs only once every byte has been sent.
             playbackInfo.StartRecord();
+            count = 0;
             using (FileStream InFileStream = File.Open(PlayFilePath, FileMode.Open))
             {
                 byte[] data = new byte[tempSpeed];

@@ -44,7 +44,7 @@ namespace Wit.IxtaNex.Core.Modular.SearchDevice.Windows
 
         /// <summary>
         /// A search starts only when the match file lists at least one device mode. With no serial
-        /// ports no thread starts, so this code neither relabels nor closes the form.
+        /// ports no thread starts, so the form shows the no-match text and closes after 3 s.
         /// </summary>
         private void FrmAutoMatchProducts_Load(object sender, EventArgs e)
         {
@@ -85,6 +85,17 @@ namespace Wit.IxtaNex.Core.Modular.SearchDevice.Windows
                     comKeyArr.Add(searchSerialPort);
                     searchSerialPort.searchThread.IsBackground = true;
                     searchSerialPort.searchThread.Start(comKeyArr.Count - 1);
+                }
+                if (comKeyArr.Count == 0)
+                {
+                    lblTip.Text = FailedMatchTips.ToString();
+                    Thread closeThread = new Thread(() =>
+                    {
+                        System.Threading.Thread.Sleep(3000);
+                        this.BeginInvoke(new MethodInvoker(() => { Close(); }));
+                    });
+                    closeThread.IsBackground = true;
+                    closeThread.Start();
                 }
             }
         }
@@ -215,18 +226,8 @@ namespace Wit.IxtaNex.Core.Modular.SearchDevice.Windows
             comKeyArr[i].serialPort.BaudRate = DeviceRateArr[0];
             try
             {
+                // A port that cannot be opened ends its search at the all-finished check below.
                 comKeyArr[i].serialPort.Open();
-            }
-            catch (Exception ex)
-            {
-                // A port that cannot be opened ends its search here, before the all-finished
-                // check.
-                comKeyArr[i].IsSearchFinish = true;
-                return;
-            }
-
-            try
-            {
                 //首先清除缓存
                 //清除输入缓存区的数据
                 SearchResultInfo searchResultInfo = new SearchResultInfo(comKeyArr[i].portName);

@@ -50,7 +50,7 @@ namespace Wit.IxtaNex.Core.Modular.WitSensor.Context
             option.ConnectionOption.SerialPortOption.DefaultBaud = (int)mode.Attribute("DefaultBaud");
             option.ConnectionOption.SerialPortOption.DTREnable = (bool)mode.Attribute("DTR");
             option.SearcherOption.Bauds = ((string)mode.Attribute("Bauds")).Split(',').Select(int.Parse).ToList();
-            if ((bool)mode.Attribute("Finder")) option.FinderContextOption = new FinderContextOption();
+            if ((bool)mode.Attribute("Finder")) option.FinderContextOption = new FinderContextOption() { Searcher = option.Searcher, SearcherOption = option.SearcherOption };
             option.ViewContainerConfig.Title = model;
             foreach (XElement cmd in mode.Elements("ReadCmd"))
             {
