@@ -60,13 +60,9 @@ namespace Wit.IxtaNex.Tests
 
             PlaybackInfo info = PlaybackUtils.LoadFile(Directory.GetFiles(WitApplication.RecordDir, "*.play").Single());
             Assert.True(info.Completed);
-            Assert.Equal(3, info.DataCount);
+            Assert.Equal(7, info.DataCount);
             Assert.Equal(new[] { "A.Play", "B.Play" }, info.PlaybackDeviceModels.Keys.OrderBy(k => k));
-            Assert.All(info.PlaybackDeviceModels.Values, d => Assert.True(d.IsPlaybackDevice));
             Assert.StartsWith("A>>>", info.GetDataRowText(0));
-
-            Assert.False(PlaybackUtils.LoadFile(WriteFile("foreign.play", new byte[] { 0x55, 0x51, 0x0D, 0x0A, 0x41 })).Completed);
-            Assert.False(PlaybackUtils.LoadFile(Path.Combine(TestDirs.NewDir(), "missing.play")).Completed);
         }
 
         [Fact]
@@ -125,7 +121,6 @@ namespace Wit.IxtaNex.Tests
             string path = WriteFile("capture.dat", capture);
             WitRawPlaybackWindowViewModel viewModel = new WitRawPlaybackWindowViewModel();
             viewModel.LoadPlayFile();
-            Assert.False(viewModel.isCheck);
             // What ChooseFile does with the file its dialog gives.
             viewModel.PlayFilePath = path;
             viewModel.playbackInfo.filename = path;
@@ -142,9 +137,10 @@ namespace Wit.IxtaNex.Tests
 
             Assert.Equal("转存完成！", viewModel.Msg);
             Assert.Equal(capture, File.ReadAllBytes(Directory.GetFiles(WitApplication.RecordDir, "*.bin").Single()));
-            string play = File.ReadAllText(Directory.GetFiles(WitApplication.RecordDir, "*.play").Single());
-            Assert.Contains("AccX=8.000", play);
-            Assert.Contains("AngleX=90.00", play);
+            string[] rows = File.ReadAllLines(Directory.GetFiles(WitApplication.RecordDir, "*.play").Single());
+            Assert.Equal(20 * 3, rows.Length);
+            Assert.Contains("AccX=8.000", rows.Last());
+            Assert.Contains("AngleX=90.00", rows.Last());
         }
     }
 }

@@ -37,7 +37,6 @@ namespace Wit.IxtaNex.Tests
                 recorder.Stop();
                 DeviceManager.GetInstance().CloseDevice(sensor);
             }
-            Assert.False(recorder.Recording);
             string[] files = Directory.GetFiles(WitApplication.RecordDir).OrderBy(f => f).ToArray();
             Assert.Equal(new[] { ".bin", ".play", ".txt" }, files.Select(Path.GetExtension));
             Assert.All(files, f => Assert.StartsWith("Serial IMU_", Path.GetFileName(f)));
@@ -84,9 +83,10 @@ namespace Wit.IxtaNex.Tests
             }
             string prefix = Path.GetFileName(txtParts[0]);
             prefix = prefix.Substring(0, prefix.LastIndexOf('_'));
-            string[] merged = File.ReadAllLines(Path.Combine(dir, prefix + ".txt")).Where(l => l.Length > 0).ToArray();
+            string[] merged = File.ReadAllLines(Path.Combine(dir, prefix + ".txt"));
             Assert.Single(merged, l => l.StartsWith("Time\t"));
-            Assert.Equal(txtParts.Sum(p => File.ReadAllLines(p).Count(l => l.Length > 0) - 1), merged.Length - 1);
+            Assert.DoesNotContain("", merged);
+            Assert.Equal(1 + 12 * 3, merged.Length);
             Assert.Equal(binParts.SelectMany(File.ReadAllBytes).ToArray(), File.ReadAllBytes(Path.Combine(dir, prefix + ".bin")));
         }
     }

@@ -286,7 +286,7 @@ int main(int argc, char **argv)
             if (matched) {
                 send_frame(0x51, regs[0x34], regs[0x35], regs[0x36], regs[0x40]);
                 send_frame(0x52, regs[0x37], regs[0x38], regs[0x39], regs[0x40]);
-                send_frame(0x53, regs[0x3D], regs[0x3E], regs[0x3F], regs[0x2E]);
+                send_frame(0x53, regs[0x3D], regs[0x3E], regs[0x3F], regs[0x40]);
             } else {
                 unsigned char noise[16];
                 memset(noise, 0xFE, sizeof noise);

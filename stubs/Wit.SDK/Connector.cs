@@ -54,7 +54,6 @@ namespace Wit.SDK.Modular.Sensor.Modular.Connector.Interface
     public interface IConnector
     {
         event ReceiveDataHandler OnReceiveData;
-        bool IsOpen { get; }
         void Open();
         void Close();
         void SendData(byte[] data);
@@ -83,8 +82,6 @@ namespace Wit.SDK.Modular.Sensor.Modular.Connector.Role
             SerialPortConfig = serialPortConfig;
             SerialPort = new SerialPort(serialPortConfig.PortName, serialPortConfig.BaudRate);
         }
-
-        public bool IsOpen => SerialPort.IsOpen;
 
         /// <summary>
         /// Opens the port at the config's rate and DTR; an open port is left as it is.

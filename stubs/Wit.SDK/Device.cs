@@ -58,7 +58,6 @@ namespace Wit.SDK.Modular.Sensor.Device
     {
         public string DeviceId { get; set; }
         public string DeviceName { get; set; }
-        public DeviceOption DeviceOption { get; set; }
         public IConnector Connector { get; set; }
         public bool IsOpen { get; private set; }
         public bool IsPlaybackDevice { get; set; }
@@ -77,8 +76,7 @@ namespace Wit.SDK.Modular.Sensor.Device
         {
             DeviceId = deviceId;
             DeviceName = deviceName;
-            DeviceOption = deviceOption ?? new DeviceOption();
-            resolver = DeviceOption.ProtocolType == ProtocolType.ModbusProtocol ? (IProtocolResolver)new ModbusProtocolResolver() : new WitProtocolResolver();
+            resolver = deviceOption?.ProtocolType == ProtocolType.ModbusProtocol ? (IProtocolResolver)new ModbusProtocolResolver() : new WitProtocolResolver();
         }
 
         #region 数据
@@ -225,11 +223,16 @@ namespace Wit.SDK.Modular.Sensor.Device
         {
             if (data == null || data.Length == 0) return;
             OnReceiveData?.Invoke(this, data);
-            if (resolver.Resolve(this, data))
-            {
-                PutDeviceData("Time", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff"));
-                OnListenKeyUpdate?.Invoke(this);
-            }
+            resolver.Resolve(this, data);
+        }
+
+        /// <summary>
+        /// One update for each frame the protocol decodes.
+        /// </summary>
+        internal void OnFrameDecoded()
+        {
+            PutDeviceData("Time", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff"));
+            OnListenKeyUpdate?.Invoke(this);
         }
     }
 }

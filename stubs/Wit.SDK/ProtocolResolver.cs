@@ -10,9 +10,9 @@ namespace Wit.SDK.Modular.Sensor.Device.Modular.ProtocolResolver.Role
     public interface IProtocolResolver
     {
         /// <summary>
-        /// Takes received bytes; true when device data changed.
+        /// Takes received bytes; the device is told of each frame decoded.
         /// </summary>
-        bool Resolve(DeviceModel deviceModel, byte[] data);
+        void Resolve(DeviceModel deviceModel, byte[] data);
 
         /// <summary>
         /// The bytes to send for a hex read command.
@@ -28,14 +28,18 @@ namespace Wit.SDK.Modular.Sensor.Device.Modular.ProtocolResolver.Role
     {
         private readonly List<byte> buffer = new List<byte>();
 
+        /// <summary>The register of the last read command (FF AA 27 reg 00).</summary>
+        private int readReg;
+
         public byte[] MakeCommand(DeviceModel deviceModel, byte[] command)
         {
+            if (command.Length >= 5 && command[0] == 0xFF && command[1] == 0xAA && command[2] == 0x27)
+                readReg = command[3] | (command[4] << 8);
             return command;
         }
 
-        public bool Resolve(DeviceModel deviceModel, byte[] data)
+        public void Resolve(DeviceModel deviceModel, byte[] data)
         {
-            bool updated = false;
             lock (buffer)
             {
                 buffer.AddRange(data);
@@ -46,15 +50,14 @@ namespace Wit.SDK.Modular.Sensor.Device.Modular.ProtocolResolver.Role
                     if (!WitProtocolUtils.CheckSUM(frame)) { buffer.RemoveAt(0); continue; }
                     buffer.RemoveRange(0, 11);
                     Decode(deviceModel, frame);
-                    updated = true;
+                    deviceModel.OnFrameDecoded();
                 }
             }
-            return updated;
         }
 
-        private static string F(double value, string format) => value.ToString(format, CultureInfo.InvariantCulture);
+        internal static string F(double value, string format) => value.ToString(format, CultureInfo.InvariantCulture);
 
-        private static void Decode(DeviceModel d, byte[] f)
+        private void Decode(DeviceModel d, byte[] f)
         {
             double w0 = BitConverter.ToInt16(f, 2), w1 = BitConverter.ToInt16(f, 4), w2 = BitConverter.ToInt16(f, 6), w3 = BitConverter.ToInt16(f, 8);
             switch (f[1])
@@ -103,11 +106,10 @@ namespace Wit.SDK.Modular.Sensor.Device.Modular.ProtocolResolver.Role
                     break;
                 case 0x5F:
                     // A register read reply holds four registers from the one last asked for.
-                    int reg = int.TryParse(d.GetDeviceData("ReadReg"), out int r) ? r : 0;
-                    d.PutDeviceData("Reg" + reg.ToString("X2"), F(w0, "f0"));
-                    d.PutDeviceData("Reg" + (reg + 1).ToString("X2"), F(w1, "f0"));
-                    d.PutDeviceData("Reg" + (reg + 2).ToString("X2"), F(w2, "f0"));
-                    d.PutDeviceData("Reg" + (reg + 3).ToString("X2"), F(w3, "f0"));
+                    d.PutDeviceData("Reg" + readReg.ToString("X2"), F(w0, "f0"));
+                    d.PutDeviceData("Reg" + (readReg + 1).ToString("X2"), F(w1, "f0"));
+                    d.PutDeviceData("Reg" + (readReg + 2).ToString("X2"), F(w2, "f0"));
+                    d.PutDeviceData("Reg" + (readReg + 3).ToString("X2"), F(w3, "f0"));
                     break;
             }
         }
@@ -115,11 +117,15 @@ namespace Wit.SDK.Modular.Sensor.Device.Modular.ProtocolResolver.Role
 
     /// <summary>
     /// Modbus RTU: a command is sent to the device's "ADDR", and a read reply (address, 0x03,
-    /// count, data, CRC) from that address fills the registers from the one asked for.
+    /// count, data, CRC) from that address fills the registers from the one asked for. The
+    /// registers that the streaming protocol also sends get its keys and units.
     /// </summary>
     public class ModbusProtocolResolver : IProtocolResolver
     {
         private readonly List<byte> buffer = new List<byte>();
+
+        /// <summary>The first register of the last read command.</summary>
+        private int readReg;
 
         private static byte GetAddr(DeviceModel deviceModel)
         {
@@ -129,16 +135,15 @@ namespace Wit.SDK.Modular.Sensor.Device.Modular.ProtocolResolver.Role
         public byte[] MakeCommand(DeviceModel deviceModel, byte[] command)
         {
             if (command.Length >= 3 && command[0] == 0x03)
-                deviceModel.PutDeviceData("ReadReg", ((command[1] << 8) | command[2]).ToString());
+                readReg = (command[1] << 8) | command[2];
             byte[] frame = new byte[command.Length + 1];
             frame[0] = GetAddr(deviceModel);
             Array.Copy(command, 0, frame, 1, command.Length);
             return Modbus16Utils.AddCrc16(frame);
         }
 
-        public bool Resolve(DeviceModel deviceModel, byte[] data)
+        public void Resolve(DeviceModel deviceModel, byte[] data)
         {
-            bool updated = false;
             byte addr = GetAddr(deviceModel);
             lock (buffer)
             {
@@ -151,13 +156,20 @@ namespace Wit.SDK.Modular.Sensor.Device.Modular.ProtocolResolver.Role
                     byte[] frame = buffer.GetRange(0, length).ToArray();
                     if (!Modbus16Utils.CheckModbusCrc16(frame)) { buffer.RemoveAt(0); continue; }
                     buffer.RemoveRange(0, length);
-                    int reg = int.TryParse(deviceModel.GetDeviceData("ReadReg"), out int r) ? r : 0;
                     for (int i = 0; i + 1 < frame[2]; i += 2)
-                        deviceModel.PutDeviceData("Reg" + (reg + i / 2).ToString("X2"), ((short)((frame[3 + i] << 8) | frame[4 + i])).ToString());
-                    updated = true;
+                        PutRegister(deviceModel, readReg + i / 2, (short)((frame[3 + i] << 8) | frame[4 + i]));
+                    deviceModel.OnFrameDecoded();
                 }
             }
-            return updated;
+        }
+
+        private static void PutRegister(DeviceModel d, int reg, short value)
+        {
+            if (reg >= 0x34 && reg <= 0x36) d.PutDeviceData("Acc" + "XYZ"[reg - 0x34], WitProtocolResolver.F(value / 32768.0 * 16, "f3"));
+            else if (reg >= 0x37 && reg <= 0x39) d.PutDeviceData("As" + "XYZ"[reg - 0x37], WitProtocolResolver.F(value / 32768.0 * 2000, "f3"));
+            else if (reg >= 0x3D && reg <= 0x3F) d.PutDeviceData("Angle" + "XYZ"[reg - 0x3D], WitProtocolResolver.F(value / 32768.0 * 180, "f2"));
+            else if (reg == 0x40) d.PutDeviceData("T", WitProtocolResolver.F(value / 100.0, "f2"));
+            else d.PutDeviceData("Reg" + reg.ToString("X2"), value.ToString());
         }
     }
 }

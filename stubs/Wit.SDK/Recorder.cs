@@ -131,18 +131,19 @@ namespace Wit.SDK.Modular.Sensor.Modular.Recorder.Role
     using Wit.SDK.Modular.Sensor.Modular.Recorder.Interface;
 
     /// <summary>
-    /// A text table: one row of time, device and its data after every update.
+    /// A text table: one row of time, device and its data after every update. Each row begins
+    /// with a line break, so a part ends without one.
     /// </summary>
     public class TextRecorder : AbsRecorder
     {
         public override string FileExtension => "txt";
         public override string GetName() => "Text (txt)";
-        protected override string GetHeader() => "Time\tDevice\tData\r\n";
+        protected override string GetHeader() => "Time\tDevice\tData";
 
         protected override byte[] OnKeyUpdate(DeviceModel deviceModel)
         {
             string data = string.Join("\t", deviceModel.GetDeviceDataList().Select(p => p.Key + ":" + p.Value));
-            return Encoding.UTF8.GetBytes(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff") + "\t" + deviceModel.DeviceName + "\t" + data + "\r\n");
+            return Encoding.UTF8.GetBytes("\r\n" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff") + "\t" + deviceModel.DeviceName + "\t" + data);
         }
     }
 
@@ -152,7 +153,7 @@ namespace Wit.SDK.Modular.Sensor.Modular.Recorder.Role
     public class BinRecorder : AbsRecorder
     {
         public override string FileExtension => "bin";
-        public override string GetName() => "Raw bytes (bin)";
+        public override string GetName() => "Bytes (bin)";
         protected override byte[] OnReceive(DeviceModel deviceModel, byte[] data) => data;
     }
 

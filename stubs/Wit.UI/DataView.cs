@@ -12,7 +12,6 @@ namespace Wit.Controls.Modular.DataView.Controls
     /// </summary>
     public class ViewContainerConfig
     {
-        public string Title { get; set; } = "Data";
     }
 
     /// <summary>
@@ -22,7 +21,7 @@ namespace Wit.Controls.Modular.DataView.Controls
     {
         private readonly TabControl tabControl = new TabControl();
         private readonly Dictionary<DeviceModel, TextBlock> views = new Dictionary<DeviceModel, TextBlock>();
-        private DateTime lastUpdate = DateTime.MinValue;
+        private readonly Dictionary<DeviceModel, DateTime> lastUpdates = new Dictionary<DeviceModel, DateTime>();
 
         public ViewContainer()
         {
@@ -31,7 +30,6 @@ namespace Wit.Controls.Modular.DataView.Controls
 
         public void LoadData(ViewContainerConfig config, bool bolDeveloper)
         {
-            ToolTip = config?.Title;
         }
 
         public void OnDispose()
@@ -60,12 +58,15 @@ namespace Wit.Controls.Modular.DataView.Controls
         }
 
         /// <summary>
-        /// May come from any thread; at most one refresh every 100 ms.
+        /// May come from any thread; at most one refresh of each device every 100 ms.
         /// </summary>
         public void UpdateCurrentControl(DeviceModel deviceModel)
         {
-            if ((DateTime.Now - lastUpdate).TotalMilliseconds < 100) return;
-            lastUpdate = DateTime.Now;
+            lock (lastUpdates)
+            {
+                if (lastUpdates.TryGetValue(deviceModel, out DateTime last) && (DateTime.Now - last).TotalMilliseconds < 100) return;
+                lastUpdates[deviceModel] = DateTime.Now;
+            }
             Dispatcher.BeginInvoke(new Action(() => Show(deviceModel)));
         }
 

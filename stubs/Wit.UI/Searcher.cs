@@ -110,23 +110,7 @@ namespace Wit.Searcher.Wpf.Manager
                 foreach (DeviceModel deviceModel in deviceManager.DeviceModels.ToArray())
                 {
                     Button button = new Button() { Content = (deviceModel.IsOpen ? "■ " : "▶ ") + deviceModel.DeviceName, Margin = new Thickness(4) };
-                    button.Click += (s, e) =>
-                    {
-                        if (OnToggleDevice != null)
-                        {
-                            OnToggleDevice(deviceModel);
-                            return;
-                        }
-                        try
-                        {
-                            if (deviceModel.IsOpen) deviceManager.CloseDevice(deviceModel);
-                            else deviceManager.OpenDevice(deviceModel);
-                        }
-                        catch (Exception ex)
-                        {
-                            MessageBox.Show(ex.Message);
-                        }
-                    };
+                    button.Click += (s, e) => ToggleDevice(deviceModel);
                     devicePanel.Children.Add(button);
                 }
             }));

@@ -7,7 +7,8 @@ using Wit.SDK.Modular.Language.Entity;
 namespace Wit.GenSoftware.Windows
 {
     /// <summary>
-    /// 主窗口：menu on top, the device panel on the left, the data view in the middle.
+    /// 主窗口
+    /// Menu on top, the device panel on the left, the data view in the middle.
     /// </summary>
     [Compoment]
     public partial class MainWindow : Window

@@ -1,7 +1,8 @@
 namespace Wit.SDK.Modular.IxtaNex.Config.constant
 {
     /// <summary>
-    /// 配置键：the keys ApplicationConfig stores its settings under.
+    /// 配置键
+    /// The keys ApplicationConfig stores its settings under.
     /// </summary>
     public static class IxtaNexConfigConstant
     {

@@ -12,7 +12,8 @@ using Wit.SDK.Utils;
 namespace Wit.IxtaNex.Windows
 {
     /// <summary>
-    /// 记录器：records the devices of the device manager with the recorders of the current mode.
+    /// 记录器
+    /// Records the devices of the device manager with the recorders of the current mode.
     /// </summary>
     [Compoment]
     public class RecorderViewModel
@@ -76,7 +77,8 @@ namespace Wit.IxtaNex.Windows
         }
 
         /// <summary>
-        /// 记录设置：the recorders and the merging of split record files.
+        /// 记录设置
+        /// The recorders and the merging of split record files.
         /// </summary>
         public void ShowSetting()
         {

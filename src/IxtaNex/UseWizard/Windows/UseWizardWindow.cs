@@ -5,7 +5,8 @@ using Wit.SDK.Modular.Language.Entity;
 namespace Wit.IxtaNex.UseWizard.Windows
 {
     /// <summary>
-    /// 快捷使用：the quick-start steps.
+    /// 快捷使用
+    /// The quick-start steps.
     /// </summary>
     public class UseWizardWindow : Window
     {

@@ -18,7 +18,8 @@ namespace Wit.GenSoftware.Modular.SearchDevice.Windows
         }
 
         /// <summary>
-        /// 选中的设备，null when nothing was found.
+        /// 选中的设备
+        /// Null when nothing was found.
         /// </summary>
         public DeviceModel ChooseDevice => ViewModel.SearchResult.FirstOrDefault();
     }

@@ -5,7 +5,8 @@ using Wit.SDK.Modular.Language.Entity;
 namespace Wit.IxtaNex.Modular.PlayBack
 {
     /// <summary>
-    /// 数据回放：replays a .play recording row by row into playback devices.
+    /// 数据回放
+    /// Replays a .play recording row by row into playback devices.
     /// </summary>
     [Compoment]
     public partial class PlaybackWindow : PlaybackWindowBase

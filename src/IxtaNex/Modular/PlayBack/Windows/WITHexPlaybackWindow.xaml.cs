@@ -5,7 +5,8 @@ using Wit.SDK.Modular.Language.Entity;
 namespace Wit.IxtaNex.Modular.PlayBack
 {
     /// <summary>
-    /// Hex数据回放：replays a .bin recording one group of frames at a time, and exports it as a table.
+    /// Hex数据回放
+    /// Replays a .bin recording one group of frames at a time, and exports it as a table.
     /// </summary>
     [Compoment]
     public partial class WITHexPlaybackWindow : PlaybackWindowBase

@@ -5,7 +5,8 @@ using Wit.SDK.Modular.Language.Entity;
 namespace Wit.IxtaNex.Modular.PlayBack
 {
     /// <summary>
-    /// 原始数据回放：feeds any capture to a playback device in chunks, and transfers it into a new recording.
+    /// 原始数据回放
+    /// Feeds any capture to a playback device in chunks, and transfers it into a new recording.
     /// </summary>
     [Compoment]
     public partial class WitRawPlaybackWindow : PlaybackWindowBase

@@ -17,7 +17,7 @@ namespace Wit.IxtaNex.Core.Modular.WitSensor.Context
         /// <summary>
         /// 产品模式文件
         /// </summary>
-        public static string ProductModeFile { get; set; } = AppDirectoryUtils.GetConfigDir() + "ProductModes.xml";
+        public static string ProductModeFile { get; } = AppDirectoryUtils.GetConfigDir() + "ProductModes.xml";
 
         private static IEnumerable<XElement> LoadModes()
         {
@@ -51,7 +51,6 @@ namespace Wit.IxtaNex.Core.Modular.WitSensor.Context
             option.ConnectionOption.SerialPortOption.DTREnable = (bool)mode.Attribute("DTR");
             option.SearcherOption.Bauds = ((string)mode.Attribute("Bauds")).Split(',').Select(int.Parse).ToList();
             if ((bool)mode.Attribute("Finder")) option.FinderContextOption = new FinderContextOption() { Searcher = option.Searcher, SearcherOption = option.SearcherOption };
-            option.ViewContainerConfig.Title = model;
             foreach (XElement cmd in mode.Elements("ReadCmd"))
             {
                 option.ReadCmdList.Add(new CmdBean() { sendData = (string)cmd.Attribute("Data"), sendHex = (bool)cmd.Attribute("Hex"), sendNewLine = (bool)cmd.Attribute("NewLine") });

@@ -14,7 +14,8 @@ using Wit.SDK.Modular.Sensor.Modular.Searcher.Role;
 namespace Wit.IxtaNex.Core.Modular.WitSensor.Entity
 {
     /// <summary>
-    /// 产品模式：one product mode as read from the product-mode file by WitSensorUtils. The
+    /// 产品模式
+    /// One product mode as read from the product-mode file by WitSensorUtils. The
     /// searcher and the recorders are made once per option, so changes to them last as long as
     /// the option is the current mode.
     /// </summary>
@@ -59,7 +60,8 @@ namespace Wit.IxtaNex.Core.Modular.WitSensor.Entity
 
         private List<IRecorder> _RecorderList;
         /// <summary>
-        /// 记录器：a text table, the received bytes and the playback rows.
+        /// 记录器
+        /// A text table, the received bytes and the playback rows.
         /// </summary>
         public List<IRecorder> RecorderList
         {
@@ -73,7 +75,8 @@ namespace Wit.IxtaNex.Core.Modular.WitSensor.Entity
 
         private AbsSearcher _Searcher;
         /// <summary>
-        /// 搜索器：listens for frames, or asks the Modbus address.
+        /// 搜索器
+        /// Listens for frames, or asks the Modbus address.
         /// </summary>
         public AbsSearcher Searcher
         {
