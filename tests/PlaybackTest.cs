@@ -42,6 +42,7 @@ namespace Wit.IxtaNex.Tests
             viewModel.GetType().GetField("playbackInfo", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(viewModel, playbackInfo);
             viewModel.GetType().GetField("_PlaySpeed").SetValue(viewModel, 1000);
             viewModel.GetType().GetField("IsPlaying").SetValue(viewModel, true);
+            viewModel.GetType().GetField("playThread", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(viewModel, System.Threading.Thread.CurrentThread);
             viewModel.GetType().GetMethod("PlayThread", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(viewModel, null);
         }
 
@@ -132,7 +133,11 @@ namespace Wit.IxtaNex.Tests
             Timer timer = new Timer() { Interval = 200 };
             timer.Tick += (s, e) => { foreach (Form form in Application.OpenForms.Cast<Form>().ToArray()) form.Close(); };
             timer.Start();
-            viewModel.GetType().GetMethod("Unloading", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(viewModel, null);
+            // The capturing program still holds the file.
+            using (new FileStream(path, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite))
+            {
+                viewModel.GetType().GetMethod("Unloading", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(viewModel, null);
+            }
             timer.Dispose();
 
             Assert.Equal("转存完成！", viewModel.Msg);

@@ -195,17 +195,25 @@ namespace Wit.GenSoftware.Modular.Playback.Windows
                     MainWindow.ViewModel.DeviceVM.ToggleDevice(DeviceModel);
                 }
             }
-            // The background thread does not block process exit.
+            // The background thread does not block process exit. A thread that a later play has
+            // replaced stops at its next tick.
             Thread thread = new Thread(PlayThread);
             thread.IsBackground = true;
+            playThread = thread;
             thread.Start();
         }
+        /// <summary>  The thread of the latest play  </summary>
+        private Thread playThread;
         private void PlayThread()
         {
             while (IsPlaying == true)
             {
                 // Integer milliseconds per row: 10 gives 100 ms. PlaySpeed must not be 0.
                 Thread.Sleep(1000 / PlaySpeed);
+                if (playThread != Thread.CurrentThread)
+                {
+                    break;
+                }
 
                 // At the end the index resets to 0, IsPlaying is cleared and the pass ends, so the
                 // end message stays and the next play starts at row 0.
@@ -265,10 +273,13 @@ namespace Wit.GenSoftware.Modular.Playback.Windows
         {
             OpenFileDialog openFileDialog = new OpenFileDialog();
             openFileDialog.RestoreDirectory = true;
-            // Only .play files are offered. The selection is persisted before loading, even if the
-            // load fails.
+            // Only .play files are offered. A cancelled dialog keeps the loaded file; a selection
+            // is persisted before loading, even if the load fails.
             openFileDialog.Filter = "play文件|*.play";
-            openFileDialog.ShowDialog();
+            if (openFileDialog.ShowDialog() != true)
+            {
+                return;
+            }
             PlayFilePath = openFileDialog.FileName;
             WitApplication.ApplicationConfig.PlayFilePath = openFileDialog.FileName;
 

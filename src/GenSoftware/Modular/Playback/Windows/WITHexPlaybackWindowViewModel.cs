@@ -196,11 +196,14 @@ namespace Wit.GenSoftware.Modular.Playback.Windows
             }
 
             // A background thread does not keep the process alive if the window closes during
-            // playback.
+            // playback. A thread that a later play has replaced stops at its next tick.
             Thread thread = new Thread(PlayThread);
             thread.IsBackground = true;
+            playThread = thread;
             thread.Start();
         }
+        /// <summary>  The thread of the latest play  </summary>
+        private Thread playThread;
         /// <summary>
         /// Runs on the worker thread, so every property set here raises its change notification
         /// from that thread.
@@ -214,6 +217,10 @@ namespace Wit.GenSoftware.Modular.Playback.Windows
                 // The delay is whole milliseconds per row: 10 gives 100 ms, 3 gives 333 ms, and
                 // anything above 1000 gives 0. PlaySpeed must not be 0.
                 Thread.Sleep(1000 / PlaySpeed);
+                if (playThread != Thread.CurrentThread)
+                {
+                    break;
+                }
 
                 // At the end the index goes back to 0, IsPlaying is cleared and the pass ends, so
                 // the end message stays and the next play starts at row 0.
@@ -249,9 +256,12 @@ namespace Wit.GenSoftware.Modular.Playback.Windows
             OpenFileDialog openFileDialog = new OpenFileDialog();
             openFileDialog.RestoreDirectory = true;
             openFileDialog.Filter = "BIN文件|*.bin|所有文件|*.*";
-            openFileDialog.ShowDialog();
-            // The chosen path is saved to the config before loading, so it is restored next time
-            // even when loading fails.
+            // A cancelled dialog keeps the loaded file. A chosen path is saved to the config
+            // before loading, so it is restored next time even when loading fails.
+            if (openFileDialog.ShowDialog() != true)
+            {
+                return;
+            }
             PlayFilePath = openFileDialog.FileName;
             WitApplication.ApplicationConfig.PlayFilePath = openFileDialog.FileName;
 

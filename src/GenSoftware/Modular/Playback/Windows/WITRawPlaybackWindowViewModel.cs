@@ -246,12 +246,14 @@ namespace Wit.GenSoftware.Modular.Playback.Windows
         /// </summary>
         internal void StartPlay()
         {
-            // With no device model, a message is shown and nothing starts.
+            // With no device model, a message is shown, nothing starts and the button plays again.
             DeviceModel DeviceModel = playbackInfo.deviceModel;
 
             if (DeviceModel == null)
             {
                 Msg = PlayBackErroTips.ToString();
+                IsPlaying = false;
+                ControlBtn = playText;
                 return;
             }
             // The device is registered only if absent, so repeated play does not toggle it off.
@@ -259,10 +261,12 @@ namespace Wit.GenSoftware.Modular.Playback.Windows
             {
                 WitApplication.ApplicationContext.GetBean<Wit.GenSoftware.Windows.MainWindow>().ViewModel.DeviceVM.ToggleDevice(DeviceModel);
             }
-            // Export stays disabled while playing because play and transfer share count.
+            // Export stays disabled while playing because play and transfer share count. A thread
+            // that a later play has replaced stops before its next chunk.
             ExportBtnEnabled = false;
             Thread thread = new Thread(PlayThread);
             thread.IsBackground = true;
+            playThread = thread;
             thread.Start();
         }
         /// <summary>
@@ -270,6 +274,8 @@ namespace Wit.GenSoftware.Modular.Playback.Windows
         /// reaches the end; a transfer always starts at 0.
         /// </summary>
         public long count = 0;
+        /// <summary>  The thread of the latest play  </summary>
+        private Thread playThread;
         private void PlayThread()
         {
             DeviceModel DeviceModel = playbackInfo.deviceModel;
@@ -298,6 +304,10 @@ namespace Wit.GenSoftware.Modular.Playback.Windows
                     // A fixed 100 ms between chunks; speed is changed through chunk size, not
                     // through this delay.
                     Thread.Sleep(100);
+                    if (playThread != Thread.CurrentThread)
+                    {
+                        return;
+                    }
                     DeviceModel.OnDataReceived(data);
                     count += tempSpeed;
                     SetProgressBarValue(count, 1);
@@ -342,7 +352,11 @@ namespace Wit.GenSoftware.Modular.Playback.Windows
             openFileDialog.InitialDirectory = Wit.SDK.Utils.AppDirectoryUtils.GetRecordDir();
             openFileDialog.RestoreDirectory = true;
             openFileDialog.Filter = "所有文件|*.*";
-            openFileDialog.ShowDialog();
+            // A cancelled dialog keeps the loaded file.
+            if (openFileDialog.ShowDialog() != true)
+            {
+                return;
+            }
             PlayFilePath = openFileDialog.FileName;
 
             // This reuses the existing playbackInfo and the device model that LoadPlayFile built.
@@ -406,43 +420,55 @@ namespace Wit.GenSoftware.Modular.Playback.Windows
             DeviceModel DeviceModel = playbackInfo.deviceModel;
             // Transfer uses 100 KB chunks with no delay, as fast as the device can consume them.
             long tempSpeed = 102400;
-            // Recording starts before the first chunk is fed so none of the data is lost.
-            // StopRecord runs only once every byte has been sent.
-            playbackInfo.StartRecord();
-            count = 0;
-            using (FileStream InFileStream = File.Open(PlayFilePath, FileMode.Open))
+            // A failed transfer ends the recording it started and gives the buttons back.
+            try
             {
-                byte[] data = new byte[tempSpeed];
-                while (InFileStream.Read(data, 0, (int)tempSpeed) > 0)
+                // Recording starts before the first chunk is fed so none of the data is lost.
+                // StopRecord runs only once every byte has been sent.
+                playbackInfo.StartRecord();
+                count = 0;
+                using (FileStream InFileStream = File.Open(PlayFilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
-                    // The final chunk is trimmed to the bytes left before DataCount.
-                    if (count + tempSpeed > playbackInfo.DataCount)
+                    byte[] data = new byte[tempSpeed];
+                    while (InFileStream.Read(data, 0, (int)tempSpeed) > 0)
                     {
-                        tempSpeed = playbackInfo.DataCount - count;
-                        byte[] tempPacage = data;
-                        data = new byte[tempSpeed];
+                        // The final chunk is trimmed to the bytes left before DataCount.
+                        if (count + tempSpeed > playbackInfo.DataCount)
+                        {
+                            tempSpeed = playbackInfo.DataCount - count;
+                            byte[] tempPacage = data;
+                            data = new byte[tempSpeed];
 
-                        Array.Copy(tempPacage, data, tempSpeed);
+                            Array.Copy(tempPacage, data, tempSpeed);
+                        }
+                        DeviceModel.OnDataReceived(data);
+                        count += tempSpeed;
+                        SetProgressBarValue(count, 0);
+                        // The loop stops after a chunk shorter than PlaySpeed, not shorter than the
+                        // transfer chunk size.
+                        if (tempSpeed < PlaySpeed)
+                        {
+                            break;
+                        }
                     }
-                    DeviceModel.OnDataReceived(data);
-                    count += tempSpeed;
-                    SetProgressBarValue(count, 0);
-                    // The loop stops after a chunk shorter than PlaySpeed, not shorter than the
-                    // transfer chunk size.
-                    if (tempSpeed < PlaySpeed)
+                    // Only a transfer that reached DataCount finishes the recording and re-enables
+                    // the buttons.
+                    if (count >= playbackInfo.DataCount)
                     {
-                        break;
+                        playbackInfo.StopRecord();
+                        Msg = UnloadingSuccessTips.ToString();
+                        count = 0;
+                        UnloadingEnd();
                     }
                 }
-                // Only a transfer that reached DataCount finishes the recording and re-enables the
-                // buttons.
-                if (count >= playbackInfo.DataCount)
-                {
-                    playbackInfo.StopRecord();
-                    Msg = UnloadingSuccessTips.ToString();
-                    count = 0;
-                    UnloadingEnd();
-                }
+            }
+            catch (Exception e)
+            {
+                Debug.WriteLine(e.Message);
+                playbackInfo.StopRecord();
+                Msg = UnloadingErrorTips.ToString();
+                ExportBtnEnabled = true;
+                ControlBtnEnabled = true;
             }
         }
         /// <summary>

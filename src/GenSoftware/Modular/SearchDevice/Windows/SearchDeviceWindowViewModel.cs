@@ -143,11 +143,12 @@ namespace Wit.GenSoftware.Modular.SearchDevice.Windows
             get { return _DevMsg; }
             set
             {
-                // Unlike Msg, the end summary is appended to the given text, so the accumulated
-                // log is kept and ends with the summary.
-                if (!RunSearchIng)
+                // Unlike Msg, the end summary is appended once to the given text, so the
+                // accumulated log is kept and holds the summary.
+                string summary = string.Format(SearchEndTips.ToString(), SearchResult.Count);
+                if (!RunSearchIng && !value.Contains(summary))
                 {
-                    value += string.Format(SearchEndTips.ToString(), SearchResult.Count);
+                    value += summary;
                 }
 
                 if (_DevMsg != value)
@@ -312,7 +313,7 @@ namespace Wit.GenSoftware.Modular.SearchDevice.Windows
                 // Output happens at most every 200 ms. Messages in between stay in LogBuffer and
                 // are flushed together on the next output, so the last lines stay buffered if no
                 // later log arrives after the interval.
-                if (Searcher != null && ts.TotalMilliseconds - OutlogTimestamp > 200)
+                if (ts.TotalMilliseconds - OutlogTimestamp > 200)
                 {
                     // 输出最新日志
                     Msg = msg;
@@ -321,7 +322,7 @@ namespace Wit.GenSoftware.Modular.SearchDevice.Windows
                     LogBuffer.Clear();
                     OutlogTimestamp = ts.TotalMilliseconds;                    
                     // 输出搜索结果
-                    List<DeviceModel> deviceModels = Searcher.GetResult();
+                    List<DeviceModel> deviceModels = SearchResult;
                     if (deviceModels != null && deviceModels.Count > 0)
                     {
                         ToolbarLog = string.Format(DevicesFoundTips.ToString(), deviceModels.Count);
