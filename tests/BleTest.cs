@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Wit.IxtaNex.Core.Modular.Usb2;
@@ -47,6 +48,7 @@ namespace Wit.IxtaNex.Tests
             {
                 DeviceModel sensor = new DeviceModel(VirtualDevice.PortName, VirtualDevice.PortName, new DeviceOption());
                 sensor.Connector = new SPConnector(new SerialPortConfig() { PortName = VirtualDevice.PortName, BaudRate = 115200 });
+                sensor.OpenDevice();
                 FrmBleSearch form = new FrmBleSearch(1, new List<DeviceModel>() { sensor });
                 Timer timer = new Timer() { Interval = 3000 };
                 timer.Tick += (s, e) => form.Close();
@@ -54,6 +56,33 @@ namespace Wit.IxtaNex.Tests
                 Application.Run(form);
                 timer.Dispose();
                 Assert.Equal("已经连接到传感器设备，不能进行设置，请断开连接设备的电源!", Status(form));
+                Assert.True(sensor.IsOpen);
+                sensor.CloseDevice();
+            }
+        }
+
+        [Fact]
+        public void AdvancedConfigGivesStreamingSensorItsConnectionBack()
+        {
+            TestDirs.FreshStart();
+            using (new VirtualDevice("wit", "115200", "1500"))
+            {
+                DeviceModel sensor = new DeviceModel(VirtualDevice.PortName, VirtualDevice.PortName, new DeviceOption());
+                sensor.Connector = new SPConnector(new SerialPortConfig() { PortName = VirtualDevice.PortName, BaudRate = 115200 });
+                sensor.OpenDevice();
+                FrmBleSearch form = new FrmBleSearch(2, new List<DeviceModel>() { sensor });
+                Timer timer = new Timer() { Interval = 1000 };
+                timer.Tick += (s, e) =>
+                {
+                    Form[] others = Application.OpenForms.Cast<Form>().Where(f => f != form).ToArray();
+                    foreach (Form other in others) other.Close();
+                    if (others.Length == 0) form.Close();
+                };
+                timer.Start();
+                Application.Run(form);
+                timer.Dispose();
+                Assert.True(((SPConnector)sensor.Connector).SerialPort.IsOpen);
+                sensor.CloseDevice();
             }
         }
 

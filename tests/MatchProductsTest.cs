@@ -1,5 +1,7 @@
+using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
+using Wit.IxtaNex.Core.Context;
 using Wit.IxtaNex.Core.Modular.SearchDevice.Windows;
 using Wit.IxtaNex.Modular.SearchDevice.DeviceModes;
 using Wit.IxtaNex.Modular.SearchDevice.Protocol;
@@ -58,6 +60,26 @@ namespace Wit.IxtaNex.Tests
                 Assert.Null(form.ResultInfo);
                 Label lblTip = (Label)typeof(FrmAutoMatchProducts).GetField("lblTip", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
                 Assert.Equal("未能匹配设备型号！", lblTip.Text);
+            }
+        }
+
+        [Fact]
+        public void UnreadableMatchFileIsWrittenAgain()
+        {
+            string file = WitApplication.ConfigMatchProductModel;
+            string shipped = File.ReadAllText(file);
+            try
+            {
+                File.WriteAllText(file, "<SearchDeviceModeList>");
+                using (new VirtualDevice("silent", "9600"))
+                {
+                    Assert.False(RunMatch().IsMathchSuccess);
+                }
+                Assert.Contains("<sDeviceMode>Serial IMU</sDeviceMode>", File.ReadAllText(file));
+            }
+            finally
+            {
+                File.WriteAllText(file, shipped);
             }
         }
     }

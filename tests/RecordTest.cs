@@ -47,6 +47,30 @@ namespace Wit.IxtaNex.Tests
             Assert.Contains(raw.Select((b, i) => i + 1 < raw.Length && b == 0x55 && raw[i + 1] == 0x51), x => x);
         }
 
+        /// <summary>
+        /// Merges every group of the record folder and gives the status text at the end.
+        /// </summary>
+        private static string Merge(RecorderViewModel recorder)
+        {
+            using (FrmFileMerge form = new FrmFileMerge(recorder))
+            {
+                ToolStripStatusLabel status = ((StatusStrip)form.Controls.Find("statusStrip1", true)[0]).Items.OfType<ToolStripStatusLabel>().First();
+                System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer() { Interval = 500 };
+                DateTime end = DateTime.Now.AddSeconds(20);
+                string seen = null;
+                timer.Tick += (s, e) =>
+                {
+                    foreach (Form other in Application.OpenForms.Cast<Form>().Where(f => f != form).ToArray()) other.Close();
+                    if (seen == status.Text && !seen.StartsWith("正在合并") || DateTime.Now > end) form.Close();
+                    seen = status.Text;
+                };
+                form.Shown += (s, e) => { timer.Start(); ((Button)form.Controls.Find("btnMerge", true)[0]).PerformClick(); };
+                Application.Run(form);
+                timer.Dispose();
+                return status.Text;
+            }
+        }
+
         [Fact]
         public void MergesSplitPartsOfOneRecording()
         {
@@ -66,21 +90,9 @@ namespace Wit.IxtaNex.Tests
             string[] binParts = Directory.GetFiles(dir, "*.bin").OrderBy(f => f.Length).ThenBy(f => f).ToArray();
             Assert.True(txtParts.Length > 1 && binParts.Length > 1);
 
-            using (FrmFileMerge form = new FrmFileMerge(recorder))
-            {
-                ToolStripStatusLabel status = ((StatusStrip)form.Controls.Find("statusStrip1", true)[0]).Items.OfType<ToolStripStatusLabel>().First();
-                System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer() { Interval = 200 };
-                DateTime end = DateTime.Now.AddSeconds(20);
-                timer.Tick += (s, e) =>
-                {
-                    foreach (Form other in Application.OpenForms.Cast<Form>().Where(f => f != form).ToArray()) other.Close();
-                    if (status.Text == "合并完成" || DateTime.Now > end) form.Close();
-                };
-                form.Shown += (s, e) => { timer.Start(); ((Button)form.Controls.Find("btnMerge", true)[0]).PerformClick(); };
-                Application.Run(form);
-                timer.Dispose();
-                Assert.Equal("合并完成", status.Text);
-            }
+            // A copy of a part is no part of the recording.
+            File.Copy(txtParts[0], Path.Combine(dir, Path.GetFileNameWithoutExtension(txtParts[0]) + " - Copy.txt"));
+            Assert.Equal("合并完成", Merge(recorder));
             string prefix = Path.GetFileName(txtParts[0]);
             prefix = prefix.Substring(0, prefix.LastIndexOf('_'));
             string[] merged = File.ReadAllLines(Path.Combine(dir, prefix + ".txt"));
@@ -88,6 +100,13 @@ namespace Wit.IxtaNex.Tests
             Assert.DoesNotContain("", merged);
             Assert.Equal(1 + 12 * 3, merged.Length);
             Assert.Equal(binParts.SelectMany(File.ReadAllBytes).ToArray(), File.ReadAllBytes(Path.Combine(dir, prefix + ".bin")));
+
+            // First parts held by another program.
+            using (new FileStream(txtParts[0], FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+            using (new FileStream(binParts[0], FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+            {
+                Assert.StartsWith("合并失败：", Merge(recorder));
+            }
         }
     }
 }

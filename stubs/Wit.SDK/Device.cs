@@ -137,17 +137,17 @@ namespace Wit.SDK.Modular.Sensor.Device
 
         /// <summary>
         /// A playback device opens without a connector; any other opens its connector and starts
-        /// the timed reads.
+        /// the timed reads. An open device whose connector was closed opens the connector again.
         /// </summary>
         public void OpenDevice()
         {
-            if (IsOpen) return;
             if (!IsPlaybackDevice && Connector != null)
             {
                 Connector.Open();
                 Connector.OnReceiveData -= OnDataReceived;
                 Connector.OnReceiveData += OnDataReceived;
             }
+            if (IsOpen) return;
             IsOpen = true;
             if (!IsPlaybackDevice && Connector != null)
             {

@@ -81,13 +81,13 @@ namespace Wit.IxtaNex.Core.Context
 
             NowMode = WitSensorUtils.GetSensorOption(ApplicationConfig.LastModel);
             // Falls back to the first discovered mode when no last model is stored or the stored
-            // one cannot be resolved.
-            if ((ApplicationConfig.LastModel == null && spModeList.Count > 0) || NowMode == null)
+            // one cannot be resolved; with no mode to fall back to, the program cannot start.
+            if ((ApplicationConfig.LastModel == null || NowMode == null) && spModeList.Count > 0)
             {
                 NowMode = WitSensorUtils.GetSensorOption(spModeList[0]);
 
             }
-            else if (ApplicationConfig.LastModel == null && spModeList.Count == 0)
+            else if (NowMode == null)
             {
                 throw new Exception("无法打开上位机,因为没有任何模式可选");
             }

@@ -58,9 +58,11 @@ namespace Wit.IxtaNex.Core.Services
         private void LoadControl()
         {
             // The old control is disposed before a new one replaces it in DeviceMngGrid, so a
-            // stale panel is not left holding resources.
+            // stale panel is not left holding resources, and it is no longer the loaded one.
             if (searcherControl != null) searcherControl.Dispose();
             if (finderControl != null) finderControl.Dispose();
+            searcherControl = null;
+            finderControl = null;
 
             WitProductOption sensorOption = WitApplication.NowMode;
             // A model with FinderContextOption gets the finder panel; every other model gets the
@@ -228,7 +230,7 @@ namespace Wit.IxtaNex.Core.Services
             {
                 MessageBoxResult result = SYSMessageBox.Show(new MessageBoxInfo
                 {
-                    Message = string.Format(OpenErrorTips.ToString() + ex.Message),
+                    Message = OpenErrorTips.ToString() + ex.Message,
                     Caption = promptTips.ToString(),
                     Button = MessageBoxButton.OK,
                     IconBrushKey = "AccentBrush",

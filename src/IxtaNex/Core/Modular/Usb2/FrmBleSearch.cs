@@ -75,9 +75,11 @@ namespace Wit.IxtaNex.Core.Modular.Usb2
         {
             this.Enabled = false;
             bolExit = true;
-            // The timer stops as soon as bolExit is set, so this shorter delay does not lead to a
-            // timed close. Probe threads see bolExit and stop at the next baud step.
+            // The timer closes the form once this shorter delay has passed. Probe threads see
+            // bolExit and stop at the next baud step.
             closeDelayTime = 100;
+            tempTimeStart = DateTime.Now;
+            timer1.Start();
         }
 
         private void FrmBleSearch_Load(object sender, EventArgs e)
@@ -326,7 +328,11 @@ namespace Wit.IxtaNex.Core.Modular.Usb2
         {
             if (bolExit)
             {
-                timer1.Stop();
+                if (tempTimeStart.AddMilliseconds(closeDelayTime) < DateTime.Now)
+                {
+                    timer1.Stop();
+                    this.Close();
+                }
                 return;
             }
             if (iCheckStatu == 1)//搜索串口
@@ -436,9 +442,16 @@ namespace Wit.IxtaNex.Core.Modular.Usb2
                         {
                         }
                     }
+                    comKey.serialPort.Close();
                 }
                 uAdvancedBLE1.ClosePort();
                 bolExit = true;
+                // Sensor devices closed for the search get their connection back.
+                foreach (DeviceModel dev in DeviceModels)
+                {
+                    if (dev.Connector is SPConnector sPConnector && comKeyArr.ContainsKey(sPConnector.SerialPort.PortName))
+                        dev.OpenDevice();
+                }
             }
             catch (Exception)
             {
@@ -472,6 +485,7 @@ namespace Wit.IxtaNex.Core.Modular.Usb2
             {
                 if (comKey.IsSearchOK)
                 {
+                    isSetOK = true;
                     // Every module that answered is moved to 115200. Type 1 gets the rate and the
                     // first letter of the parity name (N, O or E); type 0 gets code "8".
                     int valBaud = 115200;
@@ -539,6 +553,7 @@ namespace Wit.IxtaNex.Core.Modular.Usb2
                         System.Windows.Forms.Application.DoEvents();
                         // The host command is sent even if the unbind failed, and its result alone
                         // decides isSetOK.
+                        isSetOK = false;
                         sResult = get_WriteData_Result(comKey.serialPort.PortName, "ROLE", "M", false, 1000);
                         if (sResult != string.Empty)
                         {

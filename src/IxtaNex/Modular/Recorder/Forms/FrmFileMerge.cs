@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
+using Wit.SDK.Modular.Language.Entity;
 using Wit.SDK.Modular.Sensor.Modular.Recorder.Interface;
 using Wit.IxtaNex.Core.Context;
 using Wit.IxtaNex.Windows;
@@ -26,6 +27,7 @@ namespace Wit.IxtaNex.Modular.Recorder.Forms
         private int OverMergeFileCount = 0;
         public List<MergeFileInfo> mergeFileInfos = new List<MergeFileInfo>();
         object objLock = new object();
+        private static Lang MergeFailedTips = new Lang { ZHCN = "合并失败：", EN = "Merge failed: " };
         public FrmFileMerge(RecorderViewModel recorderViewModel)
         {
             InitializeComponent();
@@ -94,9 +96,9 @@ namespace Wit.IxtaNex.Modular.Recorder.Forms
                     if (Index > 0)
                     {
                         string num = fName.Substring(Index + 1, index - Index - 1);
-                        // The suffix between the last underscore and the last dot must be 1 to 9
-                        // characters long. Only its length is checked.
-                        if (num.Length > 0 && num.Length < 10)
+                        // The suffix between the last underscore and the last dot must be a plain
+                        // number from 1 with 1 to 9 digits, the part names that the merge probes.
+                        if (num.Length > 0 && num.Length < 10 && int.TryParse(num, out int partNumber) && partNumber > 0 && partNumber.ToString() == num)
                         {
                             string newFileName = fName.Substring(0, Index) + "{0}" + Path.GetExtension(fileName);
                             if (!groupFileNames.ContainsKey(newFileName))
@@ -166,57 +168,76 @@ namespace Wit.IxtaNex.Modular.Recorder.Forms
             MergeFileInfo MergeFile = (MergeFileInfo)oMergeFile;
             int iTwo = 0;
             int iOne = 0;
-            // The output name is the key with "{0}" removed. Any earlier merge result is deleted
-            // and rewritten.
-            string newFileName = WitApplication.RecordDir + "\\" + string.Format(MergeFile.sFileName, "");
-            FileStream fsWrite;
-            if (File.Exists(newFileName))
+            FileStream fsWrite = null;
+            FileStream fs = null;
+            // A part that cannot be read, or an output that cannot be written, ends this group's
+            // merge with the failure shown; both files are closed.
+            try
             {
-                File.Delete(newFileName);
-            }
-
-            fsWrite = new FileStream(newFileName, FileMode.Create, FileAccess.Write);
-
-            // Numbers from 1 upward are probed until iFileCount existing parts are found, so gaps
-            // in the numbering are skipped.
-            while (MergeFile.iFileCount > iTwo)
-            {
-                iOne++;
-                string name = string.Format(MergeFile.sFileName, "_" + iOne.ToString());
-                if (File.Exists(WitApplication.RecordDir + "\\" + name))
+                // The output name is the key with "{0}" removed. Any earlier merge result is
+                // deleted and rewritten.
+                string newFileName = WitApplication.RecordDir + "\\" + string.Format(MergeFile.sFileName, "");
+                if (File.Exists(newFileName))
                 {
-                    iTwo++;
-                    FileStream fs = new FileStream(WitApplication.RecordDir + "\\" + name, FileMode.Open, FileAccess.Read);
-                    byte[] buff = new byte[fs.Length];
-                    fs.Read(buff, 0, Convert.ToInt32(fs.Length));
-                    int begin = 0;
-                    // For text parts after the first, bytes before the first CRLF are skipped,
-                    // dropping a header line. The CRLF itself is kept as the separator. .bin parts
-                    // are always copied whole.
-                    if (iTwo > 1 && Path.GetExtension(name) != ".bin")
+                    File.Delete(newFileName);
+                }
+
+                fsWrite = new FileStream(newFileName, FileMode.Create, FileAccess.Write);
+
+                // Numbers from 1 upward are probed until iFileCount existing parts are found, so
+                // gaps in the numbering are skipped.
+                while (MergeFile.iFileCount > iTwo)
+                {
+                    iOne++;
+                    string name = string.Format(MergeFile.sFileName, "_" + iOne.ToString());
+                    if (File.Exists(WitApplication.RecordDir + "\\" + name))
                     {
-                        for (int i = 0; i < buff.Length - 1; i++)
+                        iTwo++;
+                        fs = new FileStream(WitApplication.RecordDir + "\\" + name, FileMode.Open, FileAccess.Read);
+                        byte[] buff = new byte[fs.Length];
+                        fs.Read(buff, 0, Convert.ToInt32(fs.Length));
+                        int begin = 0;
+                        // For text parts after the first, bytes before the first CRLF are
+                        // skipped, dropping a header line. The CRLF itself is kept as the
+                        // separator. .bin parts are always copied whole.
+                        if (iTwo > 1 && Path.GetExtension(name) != ".bin")
                         {
-                            if (buff[i] == 0x0d && buff[i + 1] == 0x0a)
+                            for (int i = 0; i < buff.Length - 1; i++)
                             {
-                                begin = i;
-                                break;
+                                if (buff[i] == 0x0d && buff[i + 1] == 0x0a)
+                                {
+                                    begin = i;
+                                    break;
+                                }
                             }
                         }
-                    }
 
-                    fsWrite.Write(buff, begin, buff.Length - begin);
-                    fs.Close();
-                    // Several merge threads increment this shared counter.
-                    lock (objLock)
-                    {
-                        OverMergeFileCount++;
+                        fsWrite.Write(buff, begin, buff.Length - begin);
+                        fs.Close();
+                        // Several merge threads increment this shared counter.
+                        lock (objLock)
+                        {
+                            OverMergeFileCount++;
+                        }
+                        UpdateProgressBar();
                     }
-                    UpdateProgressBar();
+                    Thread.Sleep(10);
                 }
-                Thread.Sleep(10);
+                fsWrite.Close();
             }
-            fsWrite.Close();
+            catch (Exception ex)
+            {
+                this.BeginInvoke(new MethodInvoker(delegate ()
+                {
+                    toolStripStatusLabel1.Text = MergeFailedTips.ToString() + ex.Message;
+                    btnMerge.Enabled = true;
+                }));
+            }
+            finally
+            {
+                fs?.Close();
+                fsWrite?.Close();
+            }
         }
 
         private void UpdateProgressBar()

@@ -92,7 +92,14 @@ namespace Wit.IxtaNex.Core.Modular.SearchDevice.Windows
                     Thread closeThread = new Thread(() =>
                     {
                         System.Threading.Thread.Sleep(3000);
-                        this.BeginInvoke(new MethodInvoker(() => { Close(); }));
+                        try
+                        {
+                            this.BeginInvoke(new MethodInvoker(() => { Close(); }));
+                        }
+                        catch (Exception ex)
+                        {
+                            // The user has already closed the form.
+                        }
                     });
                     closeThread.IsBackground = true;
                     closeThread.Start();
@@ -116,10 +123,11 @@ namespace Wit.IxtaNex.Core.Modular.SearchDevice.Windows
                 {
                     Type t = new SearchDeviceModeList().GetType();
                     XmlSerializer xmlSer = new XmlSerializer(t);
-                    FileStream fs = new FileStream(fileName, FileMode.Open);
-                    searchDeviceModeList = (SearchDeviceModeList)xmlSer.Deserialize(fs);
-                    fs.Close();
-                    fs.Dispose();
+                    // The file is closed even when it cannot be read, so it can be rewritten below.
+                    using (FileStream fs = new FileStream(fileName, FileMode.Open))
+                    {
+                        searchDeviceModeList = (SearchDeviceModeList)xmlSer.Deserialize(fs);
+                    }
                 }
                 catch (Exception ex)
                 {
@@ -439,6 +447,14 @@ namespace Wit.IxtaNex.Core.Modular.SearchDevice.Windows
             }
             catch (Exception ex)
             {
+                // A port that fails during the search is closed as well.
+                try
+                {
+                    comKeyArr[i].serialPort.Close();
+                }
+                catch (Exception)
+                {
+                }
             }
             // Each thread that ends normally marks itself finished. A thread that then sees every
             // entry finished closes the other ports and the form.
@@ -468,22 +484,29 @@ namespace Wit.IxtaNex.Core.Modular.SearchDevice.Windows
                         }
                     }
                 }
-                if (!IsMathchSuccess)
+                // A form that the user has already closed takes no more updates.
+                try
                 {
-                    this.Invoke(new MethodInvoker(() =>
+                    if (!IsMathchSuccess)
                     {
-                        lblTip.Text = FailedMatchTips.ToString();
+                        this.Invoke(new MethodInvoker(() =>
+                        {
+                            lblTip.Text = FailedMatchTips.ToString();
+                        }));
+                    }
+                    // This keeps the result visible for 3 s. It runs on the worker thread, so the
+                    // window stays responsive meanwhile.
+                    System.Threading.Thread.Sleep(3000);
+                    // BeginInvoke queues Close on the UI thread without making this worker wait for
+                    // it.
+                    this.BeginInvoke(new MethodInvoker(() =>
+                    {
+                        Close();
                     }));
                 }
-                // This keeps the result visible for 3 s. It runs on the worker thread, so the
-                // window stays responsive meanwhile.
-                System.Threading.Thread.Sleep(3000);
-                // BeginInvoke queues Close on the UI thread without making this worker wait for
-                // it.
-                this.BeginInvoke(new MethodInvoker(() =>
+                catch (Exception ex)
                 {
-                    Close();
-                }));
+                }
             }
         }
 

@@ -57,8 +57,9 @@ namespace Wit.IxtaNex.Core.Modular.Usb2.Controls
         public void InitModels(List<DeviceModel> DeviceModels)
         {
             // When connections exist, only their serial ports are listed, with their known rates,
-            // so no probing is needed. Otherwise every system COM port is listed with rate 0.
-            this.DeviceModels = DeviceModels;
+            // so no probing is needed, and only their devices are kept, in the same order.
+            // Otherwise every system COM port is listed with rate 0.
+            this.DeviceModels = DeviceModels.Where(item => item.Connector is SPConnector).ToList();
             cmbSerialPort.Items.Clear();
             if (DeviceModels.Count > 0)//如果存在已经连接上的设备
             {
@@ -468,12 +469,12 @@ namespace Wit.IxtaNex.Core.Modular.Usb2.Controls
             if (strMsg != string.Empty)
             {
                 // The text after "=" is split on commas and the second field is the parity. A
-                // reply of "BAUD=9600,EVEN" yields "EVEN".
+                // reply of "BAUD=9600,EVEN" yields "EVEN"; a reply without it yields no parity.
                 pos = strMsg.IndexOf("=");
                 if (pos > 0)
                 {
                     strMsg = strMsg.Substring(pos + 1).Replace("\r\n", "");
-                    tempStr[0] = strMsg.Split(',')[1];
+                    tempStr[0] = strMsg.Split(',').ElementAtOrDefault(1);
                     // A reply containing "=" to this query also settles an unknown type as 0.
                     if (serialPorts[curIndex].iTypte == -1)
                         serialPorts[curIndex].iTypte = 0;
@@ -552,7 +553,8 @@ namespace Wit.IxtaNex.Core.Modular.Usb2.Controls
         public void ClosePort()
         {
             // Reapplies the rate and parity found here to each serial connection and reopens it.
-            // Entries whose command type was never detected are skipped.
+            // Entries whose command type was never detected keep their rate and parity and are
+            // only reopened.
             if (curIndex != -1)
                 serialPorts[curIndex].serialPort.Close();
             if (DeviceModels.Count > 0)//如果存在已经连接上的设备
@@ -568,6 +570,10 @@ namespace Wit.IxtaNex.Core.Modular.Usb2.Controls
                             spConnector.SerialPort.Parity = serialPorts[i].serialPort.Parity;
                             DeviceModels[i].OpenDevice();
                         }
+                    }
+                    else
+                    {
+                        DeviceModels[i].OpenDevice();
                     }
                 }
             }
