@@ -26,6 +26,17 @@ namespace Wit.IxtaNex.Tests
             return (T)form.Controls.Find(name, true)[0];
         }
 
+        /// <summary>
+        /// A connected sensor on the virtual port.
+        /// </summary>
+        private static DeviceModel OpenSensor()
+        {
+            DeviceModel sensor = new DeviceModel(VirtualDevice.PortName, VirtualDevice.PortName, new DeviceOption());
+            sensor.Connector = new SPConnector(new SerialPortConfig() { PortName = VirtualDevice.PortName, BaudRate = 115200 });
+            sensor.OpenDevice();
+            return sensor;
+        }
+
         [Fact]
         public void OneButtonSetsModuleTo115200AndMaster()
         {
@@ -46,9 +57,7 @@ namespace Wit.IxtaNex.Tests
             TestDirs.FreshStart();
             using (new VirtualDevice("wit", "115200", "1500"))
             {
-                DeviceModel sensor = new DeviceModel(VirtualDevice.PortName, VirtualDevice.PortName, new DeviceOption());
-                sensor.Connector = new SPConnector(new SerialPortConfig() { PortName = VirtualDevice.PortName, BaudRate = 115200 });
-                sensor.OpenDevice();
+                DeviceModel sensor = OpenSensor();
                 FrmBleSearch form = new FrmBleSearch(1, new List<DeviceModel>() { sensor });
                 Timer timer = new Timer() { Interval = 3000 };
                 timer.Tick += (s, e) => form.Close();
@@ -67,9 +76,7 @@ namespace Wit.IxtaNex.Tests
             TestDirs.FreshStart();
             using (new VirtualDevice("wit", "115200", "1500"))
             {
-                DeviceModel sensor = new DeviceModel(VirtualDevice.PortName, VirtualDevice.PortName, new DeviceOption());
-                sensor.Connector = new SPConnector(new SerialPortConfig() { PortName = VirtualDevice.PortName, BaudRate = 115200 });
-                sensor.OpenDevice();
+                DeviceModel sensor = OpenSensor();
                 FrmBleSearch form = new FrmBleSearch(2, new List<DeviceModel>() { sensor });
                 Timer timer = new Timer() { Interval = 1000 };
                 timer.Tick += (s, e) =>
