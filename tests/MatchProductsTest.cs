@@ -28,7 +28,7 @@ namespace Wit.IxtaNex.Tests
             using (new VirtualDevice("wit", "115200", "1500"))
             {
                 FrmAutoMatchProducts form = RunMatch();
-                Assert.True(form.IsMathchSuccess);
+                Assert.True(form.IsMatchSuccess);
                 Assert.Equal(SearchProtocolType.WitProtocol, form.ResultInfo.protocolType);
                 Assert.Equal(115200, form.ResultInfo.iRate);
                 Assert.Equal("Serial IMU", form.ResultInfo.sDeviceMode);
@@ -42,7 +42,7 @@ namespace Wit.IxtaNex.Tests
             using (new VirtualDevice("modbus", "9600", "0x50", "2500"))
             {
                 FrmAutoMatchProducts form = RunMatch();
-                Assert.True(form.IsMathchSuccess);
+                Assert.True(form.IsMatchSuccess);
                 Assert.Equal(SearchProtocolType.ModbusProtocol, form.ResultInfo.protocolType);
                 Assert.Equal(9600, form.ResultInfo.iRate);
                 Assert.Equal(0x50, form.ResultInfo.DevAddr);
@@ -56,7 +56,7 @@ namespace Wit.IxtaNex.Tests
             using (new VirtualDevice("silent", "9600"))
             {
                 FrmAutoMatchProducts form = RunMatch();
-                Assert.False(form.IsMathchSuccess);
+                Assert.False(form.IsMatchSuccess);
                 Assert.Null(form.ResultInfo);
                 Label lblTip = (Label)typeof(FrmAutoMatchProducts).GetField("lblTip", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
                 Assert.Equal("未能匹配设备型号！", lblTip.Text);
@@ -73,7 +73,7 @@ namespace Wit.IxtaNex.Tests
                 File.WriteAllText(file, "<SearchDeviceModeList>");
                 using (new VirtualDevice("silent", "9600"))
                 {
-                    Assert.False(RunMatch().IsMathchSuccess);
+                    Assert.False(RunMatch().IsMatchSuccess);
                 }
                 Assert.Contains("<sDeviceMode>Serial IMU</sDeviceMode>", File.ReadAllText(file));
             }

@@ -23,7 +23,7 @@ namespace Wit.IxtaNex.Tests
             Assert.Equal("zh-CN", Thread.CurrentThread.CurrentUICulture.Name);
 
             WitApplication.ApplicationConfig.LastModel = WitApplication.SPModeList[1];
-            WitApplication.ApplicationConfig.LangugeType = LanguageType.EN;
+            WitApplication.ApplicationConfig.LanguageType = LanguageType.EN;
             WitApplication.Init();
             Assert.Equal(WitApplication.SPModeList[1], WitApplication.NowMode.Model);
             Assert.Equal("en", Thread.CurrentThread.CurrentUICulture.Name);

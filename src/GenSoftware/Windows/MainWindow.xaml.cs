@@ -24,7 +24,7 @@ namespace Wit.GenSoftware.Windows
         public MainWindow()
         {
             InitializeComponent();
-            RecordStatusBraItem.Content = RecordingTips.ToString();
+            RecordStatusBarItem.Content = RecordingTips.ToString();
         }
 
         /// <summary>

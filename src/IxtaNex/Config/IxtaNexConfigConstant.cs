@@ -14,7 +14,7 @@ namespace Wit.SDK.Modular.IxtaNex.Config.constant
         public const string UpgradeFilePath = "IxtaNex.UpgradeFilePath";
         public const string PlayFilePath = "IxtaNex.PlayFilePath";
         public const string SkinType = "IxtaNex.SkinType";
-        public const string LangugeType = "IxtaNex.LangugeType";
-        public const string GyroRang = "IxtaNex.GyroRang";
+        public const string LanguageType = "IxtaNex.LangugeType";
+        public const string GyroRange = "IxtaNex.GyroRang";
     }
 }

@@ -32,9 +32,9 @@ namespace Wit.IxtaNex.Core.Context
             {
                 Directory.CreateDirectory(ApplicationConfigDir);
             }
-            if (!Directory.Exists(LangugeFileDir))
+            if (!Directory.Exists(LanguageFileDir))
             {
-                Directory.CreateDirectory(LangugeFileDir);
+                Directory.CreateDirectory(LanguageFileDir);
             }
             if (!Directory.Exists(ApplicationTempDir))
             {
@@ -51,12 +51,12 @@ namespace Wit.IxtaNex.Core.Context
 
         /// <summary>
         /// Order matters. The config must load before the language, which reads
-        /// ApplicationConfig.LangugeType, and both must load before the sensor mode is chosen.
+        /// ApplicationConfig.LanguageType, and both must load before the sensor mode is chosen.
         /// </summary>
         public static void Init()
         {
             WitConfigHelper.LoadData(ApplicationConfigDir + "WitConfig\\");
-            LanguageUtils.Init(ApplicationConfig.LangugeType);
+            LanguageUtils.Init(ApplicationConfig.LanguageType);
             // English and Japanese get their own UI culture, and any other language falls back to
             // zh-CN. MainWindowViewModel reads CurrentUICulture, so this must run before it is
             // built.
@@ -118,7 +118,7 @@ namespace Wit.IxtaNex.Core.Context
         /// <summary>
         /// 语言文件目录
         /// </summary>
-        public static string LangugeFileDir { set; get; } = AppDirectoryUtils.GetConfigDir() + "Languges\\";
+        public static string LanguageFileDir { set; get; } = AppDirectoryUtils.GetConfigDir() + "Languges\\";
 
         public static ApplicationConfig ApplicationConfig { set; get; } = new ApplicationConfig();
 

@@ -92,21 +92,21 @@ namespace Wit.IxtaNex.Core.Entity
         /// <summary>
         /// 语言类型
         /// </summary>
-        public LanguageType LangugeType
+        public LanguageType LanguageType
         {
             // Same unchecked int-to-enum cast as SkinType; LanguageType's numbering must stay
             // stable for stored values to keep their meaning.
-            get => (LanguageType)WitConfigHelper.ReadToInt(IxtaNexConfigConstant.LangugeType);
-            set => WitConfigHelper.WriteInt(IxtaNexConfigConstant.LangugeType, (int)value);
+            get => (LanguageType)WitConfigHelper.ReadToInt(IxtaNexConfigConstant.LanguageType);
+            set => WitConfigHelper.WriteInt(IxtaNexConfigConstant.LanguageType, (int)value);
         }
 
         /// <summary>
         /// 陀螺仪量程
         /// </summary>
-        public int GyroRang
+        public int GyroRange
         {
-            get => WitConfigHelper.ReadToInt(IxtaNexConfigConstant.GyroRang);
-            set => WitConfigHelper.WriteInt(IxtaNexConfigConstant.GyroRang, value);
+            get => WitConfigHelper.ReadToInt(IxtaNexConfigConstant.GyroRange);
+            set => WitConfigHelper.WriteInt(IxtaNexConfigConstant.GyroRange, value);
         }
 
     }

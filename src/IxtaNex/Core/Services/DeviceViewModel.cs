@@ -130,7 +130,7 @@ namespace Wit.IxtaNex.Core.Services
             finderControl.LoadData(new FinderControlOption()
             {
                 SelectedProduct = sensorOption.Model,
-                ProductList = GetProdutList(),
+                ProductList = GetProductList(),
                 FinderContextOption= sensorOption.FinderContextOption
             });
             // Each control instance is new, so remove-then-add here only guards against LoadData
@@ -150,7 +150,7 @@ namespace Wit.IxtaNex.Core.Services
             searcherControl.LoadData(new SearcherControlOption()
             {
                 SelectedProduct = sensorOption.Model,
-                ProductList = GetProdutList(),
+                ProductList = GetProductList(),
                 SearcherOption = sensorOption.SearcherOption,
                 ConnectionOption = sensorOption.ConnectionOption,
                 DeviceOption= sensorOption.DeviceOption
@@ -165,7 +165,7 @@ namespace Wit.IxtaNex.Core.Services
             MainWindow.DeviceMngGrid.Children.Add(searcherControl);
         }
 
-        private List<string> GetProdutList()
+        private List<string> GetProductList()
         {
             List<string> productList = new List<string>();
             for (int i = 0; i < WitApplication.SPModeList.Count; i++)

@@ -12,7 +12,7 @@ namespace Wit.IxtaNex.Core.Utils
         /// <summary>
         /// Set from WitApplication, whose static constructor runs first and creates this directory.
         /// </summary>
-        public static string LangugeFileDir;
+        public static string LanguageFileDir;
         /// <summary>
         /// The first touch of this class loads the language files once with the default language.
         /// </summary>
@@ -20,10 +20,10 @@ namespace Wit.IxtaNex.Core.Utils
         {
            
 
-            LangugeFileDir = WitApplication.LangugeFileDir;
+            LanguageFileDir = WitApplication.LanguageFileDir;
 
 
-            LanguageHelper.Init(LangugeFileDir);
+            LanguageHelper.Init(LanguageFileDir);
         }
         /// <summary>
         /// Reloads the language files for the given language from the same directory.
@@ -31,7 +31,7 @@ namespace Wit.IxtaNex.Core.Utils
         public static void Init(LanguageType lang)
         {
 
-            LanguageHelper.Init(LangugeFileDir, lang);
+            LanguageHelper.Init(LanguageFileDir, lang);
         }
     }
 }

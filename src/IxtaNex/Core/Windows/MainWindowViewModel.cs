@@ -156,7 +156,7 @@ namespace Wit.IxtaNex.Core.Windows
             ZHCN = "开发者模式",
             EN = "The developer mode",
         };
-        private Lang PleasepPasswordTips = new Lang()
+        private Lang PleasePasswordTips = new Lang()
         {
             ZHCN = "请输入密码进入开发者模式",
             EN = "Please enter the password into developer mode",
@@ -172,7 +172,7 @@ namespace Wit.IxtaNex.Core.Windows
             ZHCN = "已经处于开发者模式",
             EN = "Already in developer mode",
         };
-        private Lang openddeviceTips = new Lang()
+        private Lang openDeviceTips = new Lang()
         {
             ZHCN = "请先打开设备",
             EN = "Please open the device",
@@ -248,12 +248,12 @@ namespace Wit.IxtaNex.Core.Windows
                             MenuItem itemBtn = new MenuItem();
                             itemBtn.Header = deviceModel.DeviceName;
                             itemBtn.Padding = new Thickness(0, 0, 5, 0);
-                            // The device travels in DataContext so that OpenMutiConfig can recover
+                            // The device travels in DataContext so that OpenMultiConfig can recover
                             // it from the clicked item.
                             itemBtn.DataContext = deviceModel;
 
 
-                            itemBtn.Click += OpenMutiConfig;
+                            itemBtn.Click += OpenMultiConfig;
                             MainWindow.MainMenu.ConfigMenuItem.Items.Add(itemBtn);
                         }
                     }
@@ -261,7 +261,7 @@ namespace Wit.IxtaNex.Core.Windows
             }
         }
 
-        private void OpenMutiConfig(object sender, RoutedEventArgs e)
+        private void OpenMultiConfig(object sender, RoutedEventArgs e)
         {
             if (sender is MenuItem menuItem)
             {
@@ -332,7 +332,7 @@ namespace Wit.IxtaNex.Core.Windows
         {
             InputDialogViewModel inputDialogViewModel = new InputDialogViewModel();
             inputDialogViewModel.Title = $"{developerModeTips}";
-            inputDialogViewModel.Text = $"{PleasepPasswordTips}";
+            inputDialogViewModel.Text = $"{PleasePasswordTips}";
             inputDialogViewModel.Value = "";
             InputDialog inputDialog = new InputDialog(inputDialogViewModel);
             inputDialog.WindowStartupLocation = WindowStartupLocation.CenterOwner;
@@ -425,7 +425,7 @@ namespace Wit.IxtaNex.Core.Windows
                 }
             }
         }
-        public void OpendMoCapWindow()
+        public void OpenMoCapWindow()
         {
             Wit.Controls.Modular.MoCap.Windows.MoCapWindow moCapWindow = new Wit.Controls.Modular.MoCap.Windows.MoCapWindow();
             moCapWindow.Show();
@@ -484,7 +484,7 @@ namespace Wit.IxtaNex.Core.Windows
 
                 MessageBoxResult result = HandyControl.Controls.MessageBox.Show(new MessageBoxInfo()
                 {
-                    Message = $"{openddeviceTips}",
+                    Message = $"{openDeviceTips}",
                     Caption = $"{promptTips}",
                     Button = MessageBoxButton.OK,
                     IconBrushKey = "AccentBrush",
@@ -494,10 +494,10 @@ namespace Wit.IxtaNex.Core.Windows
             }
 
 
-            WitProductOption WitSensorOption = WitApplication.NowMode;
+            WitProductOption productOption = WitApplication.NowMode;
             // Preloads the last chosen firmware file path from the application config.
-            WitSensorOption.IapUpgradeOption.UpgradeFilePath = WitApplication.ApplicationConfig.UpgradeFilePath;
-            SensorUpgradeWindow upgradeWindow = new SensorUpgradeWindow(DeviceManager.FirstDeviceModel, WitSensorOption.IapUpgradeOption);
+            productOption.IapUpgradeOption.UpgradeFilePath = WitApplication.ApplicationConfig.UpgradeFilePath;
+            SensorUpgradeWindow upgradeWindow = new SensorUpgradeWindow(DeviceManager.FirstDeviceModel, productOption.IapUpgradeOption);
             upgradeWindow.Owner = MainWindow;
             upgradeWindow.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner;
             // The handler is detached after the modal dialog returns, so the window does not keep
@@ -614,7 +614,7 @@ namespace Wit.IxtaNex.Core.Windows
             playbackWindow.Show();
         }
 
-        internal void WITRawHexOpenPlaybackWindow()
+        internal void WITRawOpenPlaybackWindow()
         {
             WitRawPlaybackWindow playbackWindow = WitRawPlaybackWindow;
             playbackWindow.Owner = MainWindow;

@@ -36,7 +36,7 @@ namespace Wit.IxtaNex.Modular.Device
         /// True when an open device on the same port already has this Modbus ID; the ID is compared
         /// as the decimal text that OpenDevice stores, e.g. 0x50 becomes "80".
         /// </summary>
-        static private bool GetExistModbusId(string portName, short mudbusid)
+        static private bool GetExistModbusId(string portName, short modbusId)
         {
 
             bool ExistModbusId = false;
@@ -49,7 +49,7 @@ namespace Wit.IxtaNex.Modular.Device
 
                     // Only serial connectors are compared, so devices on other connector types
                     // never count as duplicates.
-                    if (portName.Equals(M_SPConnector.SerialPortConfig.PortName) && mudbusid.ToString().Equals(DeviceManager.DeviceModels[i].GetDeviceData("ADDR")))
+                    if (portName.Equals(M_SPConnector.SerialPortConfig.PortName) && modbusId.ToString().Equals(DeviceManager.DeviceModels[i].GetDeviceData("ADDR")))
                     {
                         ExistModbusId = true;
                         break;

@@ -127,7 +127,7 @@ namespace Wit.GenSoftware.Modular.Playback.Windows
         /// <summary>  正在加载Hex文件  </summary>
         private static Lang LoadFileTips = new Lang { ZHCN = "正在加载HEX文件......", EN = "Loading HEX file" };
         /// <summary>  加载Hex文件完成  </summary>
-        private static Lang LoadReadeyTips = new Lang { ZHCN = "加载HEX文件完成，准备回放", EN = "The HEX file is loaded and ready for playback" };
+        private static Lang LoadReadyTips = new Lang { ZHCN = "加载HEX文件完成，准备回放", EN = "The HEX file is loaded and ready for playback" };
         /// <summary>  加载Hex文件失败  </summary>
         private static Lang LoadFailedTips = new Lang { ZHCN = "加载HEX文件失败，改文件不正确", EN = "Failed to load HEX file, incorrect file change" };
 
@@ -287,7 +287,7 @@ namespace Wit.GenSoftware.Modular.Playback.Windows
 
             if (playbackInfo.Completed == true)
             {
-                Msg = LoadReadeyTips.ToString();
+                Msg = LoadReadyTips.ToString();
             }
             else
             {

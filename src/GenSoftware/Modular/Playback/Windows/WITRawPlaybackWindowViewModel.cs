@@ -157,12 +157,12 @@ namespace Wit.GenSoftware.Modular.Playback.Windows
         /// <summary>  播放结束消息  </summary>
         private static Lang PlayEndTips = new Lang { ZHCN = "播放结束", EN = "Play End" };
         /// <summary>  回放设备打开失败  </summary>
-        private static Lang PlayBackErroTips = new Lang { ZHCN = "回放设备打开失败！", EN = "Failed to open playback device!" };
+        private static Lang PlayBackErrorTips = new Lang { ZHCN = "回放设备打开失败！", EN = "Failed to open playback device!" };
 
         /// <summary>  正在加载Hex文件  </summary>
         private static Lang LoadFileTips = new Lang { ZHCN = "正在加载HEX文件......", EN = "Loading HEX file" };
         /// <summary>  加载Hex文件完成  </summary>
-        private static Lang LoadReadeyTips = new Lang { ZHCN = "加载HEX文件完成，准备回放", EN = "The HEX file is loaded and ready for playback" };
+        private static Lang LoadReadyTips = new Lang { ZHCN = "加载HEX文件完成，准备回放", EN = "The HEX file is loaded and ready for playback" };
         /// <summary>  加载Hex文件失败  </summary>
         private static Lang LoadFailedTips = new Lang { ZHCN = "加载HEX文件失败，该文件不正确", EN = "Failed to load HEX file, incorrect file change" };
 
@@ -251,7 +251,7 @@ namespace Wit.GenSoftware.Modular.Playback.Windows
 
             if (DeviceModel == null)
             {
-                Msg = PlayBackErroTips.ToString();
+                Msg = PlayBackErrorTips.ToString();
                 IsPlaying = false;
                 ControlBtn = playText;
                 return;
@@ -296,10 +296,10 @@ namespace Wit.GenSoftware.Modular.Playback.Windows
                     if (count + tempSpeed > playbackInfo.DataCount)
                     {
                         tempSpeed = playbackInfo.DataCount - count;
-                        byte[] tempPacage = data;
+                        byte[] tempPackage = data;
                         data = new byte[tempSpeed];
 
-                        Array.Copy(tempPacage, data, tempSpeed);
+                        Array.Copy(tempPackage, data, tempSpeed);
                     }
                     // A fixed 100 ms between chunks; speed is changed through chunk size, not
                     // through this delay.
@@ -366,7 +366,7 @@ namespace Wit.GenSoftware.Modular.Playback.Windows
                 playbackInfo.GetFileCount();
                 // The path is persisted only after the size read succeeds.
                 WitApplication.ApplicationConfig.PlayFilePath = openFileDialog.FileName;
-                Msg = LoadReadeyTips.ToString();
+                Msg = LoadReadyTips.ToString();
                 isCheck = true;
             }
             catch (Exception e)
@@ -389,7 +389,7 @@ namespace Wit.GenSoftware.Modular.Playback.Windows
             {
                 playbackInfo.GetDeviceModel();
                 playbackInfo.GetFileCount();
-                Msg = LoadReadeyTips.ToString();
+                Msg = LoadReadyTips.ToString();
                 isCheck = true;
             }
             catch (Exception e)
@@ -436,10 +436,10 @@ namespace Wit.GenSoftware.Modular.Playback.Windows
                         if (count + tempSpeed > playbackInfo.DataCount)
                         {
                             tempSpeed = playbackInfo.DataCount - count;
-                            byte[] tempPacage = data;
+                            byte[] tempPackage = data;
                             data = new byte[tempSpeed];
 
-                            Array.Copy(tempPacage, data, tempSpeed);
+                            Array.Copy(tempPackage, data, tempSpeed);
                         }
                         DeviceModel.OnDataReceived(data);
                         count += tempSpeed;

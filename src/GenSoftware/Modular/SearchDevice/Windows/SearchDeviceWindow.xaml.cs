@@ -46,7 +46,7 @@ namespace Wit.GenSoftware.Modular.SearchDevice.Windows
         {
             // 停止搜索
             ViewModel.Stop();
-            // Stop has already set RunSearchIng to false, so the Msg setter replaces this text
+            // Stop has already set RunSearching to false, so the Msg setter replaces this text
             // with the end summary.
             ViewModel.Msg = StoppingSearch.ToString();
         }

@@ -74,16 +74,16 @@ namespace Wit.GenSoftware.Modular.SearchDevice.Windows
         /// Starts true so a message set before the first search is not replaced by the
         /// end-of-search text.
         /// </summary>
-        private bool _RunSearchIng = true;
+        private bool _RunSearching = true;
         /// <summary>
         /// 是否正在持续搜索
         /// </summary>
-        public bool RunSearchIng { get { return _RunSearchIng; } set 
+        public bool RunSearching { get { return _RunSearching; } set 
             { 
-                _RunSearchIng = value;
+                _RunSearching = value;
                 // Once stopped, the animation is Hidden rather than Collapsed, so it keeps its
                 // layout space.
-                if (RunSearchIng)
+                if (RunSearching)
                 {
                     SearchVisibility = Visibility.Visible;
                 }
@@ -91,7 +91,7 @@ namespace Wit.GenSoftware.Modular.SearchDevice.Windows
                 {
                     SearchVisibility = Visibility.Hidden;
                 }
-                NotifyPropertyChange("RunSearchIng"); 
+                NotifyPropertyChange("RunSearching"); 
             } }
 
         private string _Msg;
@@ -103,7 +103,7 @@ namespace Wit.GenSoftware.Modular.SearchDevice.Windows
                 // After searching has stopped, any incoming message is replaced by the end summary
                 // with the current device count. Late searcher logs therefore cannot overwrite the
                 // summary.
-                if (!RunSearchIng)
+                if (!RunSearching)
                 {
                     value = string.Format(SearchEndTips.ToString(), SearchResult.Count);
                 }
@@ -146,7 +146,7 @@ namespace Wit.GenSoftware.Modular.SearchDevice.Windows
                 // Unlike Msg, the end summary is appended once to the given text, so the
                 // accumulated log is kept and holds the summary.
                 string summary = string.Format(SearchEndTips.ToString(), SearchResult.Count);
-                if (!RunSearchIng && !value.Contains(summary))
+                if (!RunSearching && !value.Contains(summary))
                 {
                     value += summary;
                 }
@@ -175,7 +175,7 @@ namespace Wit.GenSoftware.Modular.SearchDevice.Windows
         public void StartSearch()
         {
             string[] portNames = SerialPortUtils.GetUnoccupiedPortNames();
-            // With no free port the searcher is never started, and RunSearchIng keeps its current
+            // With no free port the searcher is never started, and RunSearching keeps its current
             // value.
             if (portNames == null || portNames.Length == 0)
             {
@@ -190,11 +190,11 @@ namespace Wit.GenSoftware.Modular.SearchDevice.Windows
             // the same searcher.
             Searcher.SearchLogEvent -= SearchLog;
             Searcher.SearchLogEvent += SearchLog;
-            RunSearchIng = true;
+            RunSearching = true;
 
             // The baud list must be reordered before BeginStart hands SearcherOption to the
             // searcher.
-            SetBuad();
+            SetBaud();
 
             // 初始化搜索协议
             option.SearcherOption.DefaultId = option.ConnectionOption.DefaultId;
@@ -213,7 +213,7 @@ namespace Wit.GenSoftware.Modular.SearchDevice.Windows
                 // 等待搜索器停止搜索工作
             }
 
-            // RunSearchIng becomes false here, so the end log below reaches Msg and DevMsg as the
+            // RunSearching becomes false here, so the end log below reaches Msg and DevMsg as the
             // summary text.
             Stop();
             SearchLog(SearchEndTips.ToString(), SearchResult.Count);
@@ -242,7 +242,7 @@ namespace Wit.GenSoftware.Modular.SearchDevice.Windows
         {
             // Cleared first so messages arriving while the searcher winds down are replaced by the
             // end summary.
-            this.RunSearchIng = false;
+            this.RunSearching = false;
 
             if (this.Searcher != null)
             {
@@ -260,27 +260,27 @@ namespace Wit.GenSoftware.Modular.SearchDevice.Windows
         /// <summary>
         /// 允许设置波特率
         /// </summary>
-        private void SetBuad()
+        private void SetBaud()
         {
             WitProductOption option = WitApplication.NowMode;
 
             // 如果项目默认的波特率在搜索队列中，那么把默认波特率放到前面来
-            int defaultBuad = option.ConnectionOption.SerialPortOption.DefaultBaud;
+            int defaultBaud = option.ConnectionOption.SerialPortOption.DefaultBaud;
             // The resulting order is the user baud, then the default, then the rest. E.g.
             // [9600,115200,230400] with default 115200 and user 230400 gives [230400,115200,9600].
-            if (option.SearcherOption.Bauds.Contains(defaultBuad))
+            if (option.SearcherOption.Bauds.Contains(defaultBaud))
             {
-                option.SearcherOption.Bauds.Remove(defaultBuad);
-                option.SearcherOption.Bauds.Insert(0, defaultBuad);
+                option.SearcherOption.Bauds.Remove(defaultBaud);
+                option.SearcherOption.Bauds.Insert(0, defaultBaud);
             }
 
             // 如果用户指定了波特率，将用户的波特率放在首位
-            int userSetBuad = WitConfigHelper.ReadToInt(IxtaNexConfigConstant.SPBaudRate);
+            int userSetBaud = WitConfigHelper.ReadToInt(IxtaNexConfigConstant.SPBaudRate);
             // A user baud that is not already in the list is ignored rather than added.
-            if (option.SearcherOption.Bauds.Contains(userSetBuad))
+            if (option.SearcherOption.Bauds.Contains(userSetBaud))
             {
-                option.SearcherOption.Bauds.Remove(userSetBuad);
-                option.SearcherOption.Bauds.Insert(0, userSetBuad);
+                option.SearcherOption.Bauds.Remove(userSetBaud);
+                option.SearcherOption.Bauds.Insert(0, userSetBaud);
             }
         }
 

@@ -39,7 +39,7 @@ namespace Wit.IxtaNex.Core.Modular.Usb2
 
         private Lang SetUnbindSuccessTips = new Lang { ZHCN = "设为解绑成功!", EN = "Set to unbind successfully!" };
         private Lang SetUnbindFailedTips = new Lang { ZHCN = "设为解绑失败!", EN = "Set to unbind Failed!" };
-        private Lang SetFailednNoRetrunTips = new Lang { ZHCN = "设为解绑失败 (无返回)!", EN = "Set to unbind Failed(no return)!" };
+        private Lang SetUnbindFailedNoReturnTips = new Lang { ZHCN = "设为解绑失败 (无返回)!", EN = "Set to unbind Failed(no return)!" };
         private Lang SettingHostTips = new Lang { ZHCN = "正在设置主机", EN = "Setting host" };
         private Lang SettingHostSuccessTips = new Lang { ZHCN = "设置主机成功", EN = "Setting host succeeded" };
         private Lang SettingHostFailedTips = new Lang { ZHCN = "设置主机失败", EN = "Setting host Failed" };
@@ -57,7 +57,7 @@ namespace Wit.IxtaNex.Core.Modular.Usb2
         /// Timer state: 1 = waiting for the port searches, 2 = start the one-button setup, 3 = show
         /// the power-off warning, 4 = close the form once closeDelayTime has passed.
         /// </summary>
-        private byte iCheckStatu = 0;
+        private byte iCheckStatus = 0;
         /// <summary>
         /// Milliseconds to wait after tempTimeStart before state 3 or 4 acts.
         /// </summary>
@@ -148,7 +148,7 @@ namespace Wit.IxtaNex.Core.Modular.Usb2
             /// <summary>
             /// Command style learned from the module; -1 means not yet known.
             /// </summary>
-            public int iTypte { get; set; } = -1;
+            public int iType { get; set; } = -1;
             public bool IsSearchFinish { get; set; } = false;
             public bool IsSearchOK { get; set; } = false;
         }
@@ -159,10 +159,10 @@ namespace Wit.IxtaNex.Core.Modular.Usb2
 
             if (sName != string.Empty)
             {
-                // iTypte 1 sends "AT+NAME=VALUE", or "AT+NAME=?" for a read; any other value sends
-                // "AT+NAMEVALUE", and a read is just "AT+NAME". iTypte stays -1 until the probe
+                // iType 1 sends "AT+NAME=VALUE", or "AT+NAME=?" for a read; any other value sends
+                // "AT+NAMEVALUE", and a read is just "AT+NAME". iType stays -1 until the probe
                 // finishes, so before that the second form is used.
-                if (comKeyArr[sPortName].iTypte == 1)
+                if (comKeyArr[sPortName].iType == 1)
                     sData = sData + "+" + sName + "=" + (IsRead ? "?" : sValue);
                 else
                     sData = sData + "+" + sName + (IsRead ? "" : sValue);
@@ -185,7 +185,7 @@ namespace Wit.IxtaNex.Core.Modular.Usb2
             return sR;
         }
 
-        private void CheckThead(object oPortName)
+        private void CheckThread(object oPortName)
         {
             string portName = oPortName.ToString();
             try
@@ -247,13 +247,13 @@ namespace Wit.IxtaNex.Core.Modular.Usb2
                             {
                                 (comKeyArr[portName].BaudRate) = comKeyArr[portName].serialPort.BaudRate;
                                 sR = get_WriteData_Result(portName, "BAUD", "", true, 500);
-                                // The read is always sent as "AT+BAUD", because iTypte is still -1
+                                // The read is always sent as "AT+BAUD", because iType is still -1
                                 // here. An empty reply marks the module as type 1 (answers only
                                 // the "=?" form), any reply as type 0.
                                 if (sR == string.Empty)
-                                    (comKeyArr[portName].iTypte) = 1;
+                                    (comKeyArr[portName].iType) = 1;
                                 else
-                                    (comKeyArr[portName].iTypte) = 0;
+                                    (comKeyArr[portName].iType) = 0;
                                 (comKeyArr[portName].IsSearchOK) = true;
                                 (comKeyArr[portName].IsSearchFinish) = true;
                                 return;
@@ -294,7 +294,7 @@ namespace Wit.IxtaNex.Core.Modular.Usb2
                         tempSerialPort.serialPort.BaudRate = sPConnector.SerialPort.BaudRate;
                         tempSerialPort.BaudRate = tempSerialPort.serialPort.BaudRate;
                         dev.CloseDevice();
-                        tempSerialPort.searchThread = new Thread(new ParameterizedThreadStart(CheckThead));
+                        tempSerialPort.searchThread = new Thread(new ParameterizedThreadStart(CheckThread));
                         comKeyArr.TryAdd(tempSerialPort.serialPort.PortName, tempSerialPort);
                         tempSerialPort.searchThread.IsBackground = true;
                         tempSerialPort.searchThread.Start(tempSerialPort.serialPort.PortName);
@@ -312,7 +312,7 @@ namespace Wit.IxtaNex.Core.Modular.Usb2
                     {
                         TempSerialPort tempSerialPort = new TempSerialPort();
                         tempSerialPort.serialPort.PortName = portName;
-                        tempSerialPort.searchThread = new Thread(new ParameterizedThreadStart(CheckThead));
+                        tempSerialPort.searchThread = new Thread(new ParameterizedThreadStart(CheckThread));
                         comKeyArr.TryAdd(portName, tempSerialPort);
                         tempSerialPort.searchThread.IsBackground = true;
                         tempSerialPort.searchThread.Start(portName);
@@ -320,7 +320,7 @@ namespace Wit.IxtaNex.Core.Modular.Usb2
                 }
             }
 
-            iCheckStatu = 1;
+            iCheckStatus = 1;
             timer1.Start();
         }
 
@@ -335,7 +335,7 @@ namespace Wit.IxtaNex.Core.Modular.Usb2
                 }
                 return;
             }
-            if (iCheckStatu == 1)//搜索串口
+            if (iCheckStatus == 1)//搜索串口
             {
                 bool IsEnd = true;
                 bool IsSearchOK = false;
@@ -386,27 +386,27 @@ namespace Wit.IxtaNex.Core.Modular.Usb2
                         {
                             // State 3 is used only if no port answered and at least one was
                             // already streaming.
-                            iCheckStatu = 3;
+                            iCheckStatus = 3;
                             lblStatu.Text = DisconnectPowerTips + "";
                         }
                         else
-                            iCheckStatu = 4;
+                            iCheckStatus = 4;
                         return;
                     }
                     // Setup starts on the next tick, so the success text stays on screen for one
                     // timer interval (300 ms).
-                    iCheckStatu = 2;
+                    iCheckStatus = 2;
                     lblStatu.Text = SettingUnbindTips + "";//开始设置解绑
                 }
             }
-            else if (iCheckStatu == 2)
+            else if (iCheckStatus == 2)
             {
                 // The timer stops first, because btnOneSet_Click blocks the UI thread for several
                 // seconds and then restarts the timer itself.
                 timer1.Stop();
                 btnOneSet_Click(null, null);
             }
-            else if (iCheckStatu == 3)
+            else if (iCheckStatus == 3)
             {
                 if (tempTimeStart.AddMilliseconds(closeDelayTime) < DateTime.Now)
                 {
@@ -414,7 +414,7 @@ namespace Wit.IxtaNex.Core.Modular.Usb2
                     lblStatu.Text = DisconnectPowerTips + "";
                 }
             }
-            else if (iCheckStatu == 4)
+            else if (iCheckStatus == 4)
             {
                 if (tempTimeStart.AddMilliseconds(closeDelayTime) < DateTime.Now)
                 {
@@ -497,7 +497,7 @@ namespace Wit.IxtaNex.Core.Modular.Usb2
                         // sleeps of up to a second per command.
                         System.Windows.Forms.Application.DoEvents();
                         string sResult = "";
-                        if (comKeyArr[comKey.serialPort.PortName].iTypte == 1)
+                        if (comKeyArr[comKey.serialPort.PortName].iType == 1)
                             sResult = get_WriteData_Result(comKey.serialPort.PortName, "BAUD", valBaud.ToString() + "," + comKey.serialPort.Parity.ToString().Substring(0, 1), false, 1000);
                         else
                             sResult = get_WriteData_Result(comKey.serialPort.PortName, "BAUD", "8", false, 1000);
@@ -545,7 +545,7 @@ namespace Wit.IxtaNex.Core.Modular.Usb2
                         }
                         else
                         {
-                            lblStatu.Text = SetFailednNoRetrunTips + "";
+                            lblStatu.Text = SetUnbindFailedNoReturnTips + "";
                         }
                         System.Windows.Forms.Application.DoEvents();
                         //设置主机
@@ -615,7 +615,7 @@ namespace Wit.IxtaNex.Core.Modular.Usb2
                 }
             }
             // After setup the form closes about 1000 ms later through timer state 4.
-            iCheckStatu = 4;
+            iCheckStatus = 4;
             closeDelayTime = 1000;
             tempTimeStart = DateTime.Now;
             timer1.Start();

@@ -110,7 +110,7 @@ namespace Wit.IxtaNex.Modular.MainWindow.Controls
         /// <param name="e"></param>
         private void MoCap_Click(object sender, RoutedEventArgs e)
         {
-            ViewModel.OpendMoCapWindow();
+            ViewModel.OpenMoCapWindow();
         }
 
         /// <summary>
@@ -137,13 +137,13 @@ namespace Wit.IxtaNex.Modular.MainWindow.Controls
                 if (!ViewModel.RecorderVM.Recording)
                 {
                     ViewModel.RecorderVM.Start();
-                    ViewModel.MainWindow.RecordStatusBraItem.Visibility = Visibility.Visible;
+                    ViewModel.MainWindow.RecordStatusBarItem.Visibility = Visibility.Visible;
                     RecordMenuItem.Header = EndRecordTips.ToString();
                 }
                 else
                 {
                     ViewModel.RecorderVM.Stop();
-                    ViewModel.MainWindow.RecordStatusBraItem.Visibility = Visibility.Hidden;
+                    ViewModel.MainWindow.RecordStatusBarItem.Visibility = Visibility.Hidden;
                     RecordMenuItem.Header = StartRecordTips.ToString();
                 }
             };
@@ -179,7 +179,7 @@ namespace Wit.IxtaNex.Modular.MainWindow.Controls
             {
                 // The config value is set before ReStart; the new process is expected to read it
                 // at startup.
-                WitApplication.ApplicationConfig.LangugeType = LanguageType.ZHCN;
+                WitApplication.ApplicationConfig.LanguageType = LanguageType.ZHCN;
                 ReStart();
             }
         }
@@ -201,7 +201,7 @@ namespace Wit.IxtaNex.Modular.MainWindow.Controls
             });
             if (result == MessageBoxResult.Yes)
             {
-                WitApplication.ApplicationConfig.LangugeType = LanguageType.EN;
+                WitApplication.ApplicationConfig.LanguageType = LanguageType.EN;
                 ReStart();
             }
         }
@@ -294,7 +294,7 @@ namespace Wit.IxtaNex.Modular.MainWindow.Controls
 
         private void WITRawPlaybackMenuItem_Click(object sender, RoutedEventArgs e)
         {
-            ViewModel.WITRawHexOpenPlaybackWindow();
+            ViewModel.WITRawOpenPlaybackWindow();
         }
 
         /// <summary>
@@ -359,7 +359,7 @@ namespace Wit.IxtaNex.Modular.MainWindow.Controls
             autoMatchProducts.ShowDialog();
             // Devices are added only after a successful match; a cancelled or failed match leaves
             // the device list unchanged.
-            if (autoMatchProducts.IsMathchSuccess)
+            if (autoMatchProducts.IsMatchSuccess)
             {
                 string addr = "";
                 // Only Modbus devices get an address. For example, DevAddr 0x50 gives "0x50";

@@ -30,7 +30,7 @@ namespace Wit.IxtaNex.Core.Modular.SearchDevice.Windows
         /// <summary>
         /// 判断是否自动匹配成功
         /// </summary>
-        public bool IsMathchSuccess = false;
+        public bool IsMatchSuccess = false;
         /// <summary>
         /// 自动匹配到设备的对应的结果
         /// </summary>
@@ -48,7 +48,7 @@ namespace Wit.IxtaNex.Core.Modular.SearchDevice.Windows
         /// </summary>
         private void FrmAutoMatchProducts_Load(object sender, EventArgs e)
         {
-            LoadMathFile();
+            LoadMatchFile();
             if (searchDeviceModeList.searchDeviceInfos == null || searchDeviceModeList.searchDeviceInfos.Count == 0)
             {
                 lblTip.Text = FailedMatchTips.ToString();
@@ -73,7 +73,7 @@ namespace Wit.IxtaNex.Core.Modular.SearchDevice.Windows
                 {
                     // A thread started earlier may already have matched, so the remaining ports
                     // are not searched.
-                    if (IsMathchSuccess) {
+                    if (IsMatchSuccess) {
                         break;
                     }
                     TempSerialPort searchSerialPort = new TempSerialPort(sPortName);
@@ -109,7 +109,7 @@ namespace Wit.IxtaNex.Core.Modular.SearchDevice.Windows
         /// <summary>
         /// 加载匹配器的配置文件
         /// </summary>
-        private void LoadMathFile()
+        private void LoadMatchFile()
         {
             // This reads the match file if it exists and adds an entry for each mode in SPModeList
             // that the file lacks. The file is then always rewritten. A failed read is only
@@ -412,7 +412,7 @@ namespace Wit.IxtaNex.Core.Modular.SearchDevice.Windows
                         ResultInfo = searchResultInfo;
                         // This is written on this worker thread and read by the Load loop and by
                         // the other search threads.
-                        IsMathchSuccess = true;
+                        IsMatchSuccess = true;
                         comKeyArr[i].searchResultInfo = searchResultInfo;
                         comKeyArr[i].IsSearchOK = true;
                         // lblTip belongs to the UI thread, so it is changed through Invoke, which
@@ -487,7 +487,7 @@ namespace Wit.IxtaNex.Core.Modular.SearchDevice.Windows
                 // A form that the user has already closed takes no more updates.
                 try
                 {
-                    if (!IsMathchSuccess)
+                    if (!IsMatchSuccess)
                     {
                         this.Invoke(new MethodInvoker(() =>
                         {

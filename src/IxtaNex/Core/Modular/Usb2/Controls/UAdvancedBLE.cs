@@ -42,13 +42,13 @@ namespace Wit.IxtaNex.Core.Modular.Usb2.Controls
         /// <summary>
         /// 向主窗口提示信息事件
         /// </summary>
-        public event AcceptMessageHanddler AcceptMessage;
+        public event AcceptMessageHandler AcceptMessage;
 
         /// <summary>
         /// 向主窗口提示信息事件委托
         /// </summary>
         /// <param name="strMsg">提示信息</param>
-        public delegate void AcceptMessageHanddler(string code, string strMsg);
+        public delegate void AcceptMessageHandler(string code, string strMsg);
 
         /// <summary>
         /// 已扫描到的串口和已经建立的IxtaNex连接对象
@@ -187,7 +187,7 @@ namespace Wit.IxtaNex.Core.Modular.Usb2.Controls
             if (curIndex == -1)
                 return;
             // Type 0 queries the version without "=?".
-            if (serialPorts[curIndex].iTypte == 0)
+            if (serialPorts[curIndex].iType == 0)
                 writeData(btnViewVersion.Text + ":", "VERSION");
             else
                 writeData(btnViewVersion.Text + ":", "VERSION=?");
@@ -198,7 +198,7 @@ namespace Wit.IxtaNex.Core.Modular.Usb2.Controls
             if (curIndex == -1)
                 return;
             string name = "";
-            if (serialPorts[curIndex].iTypte == 0)
+            if (serialPorts[curIndex].iType == 0)
             {
                 // The type-0 baud code is the last hex digit of the 1-based list index. For
                 // example, index 3 gives 4, formatted "04", which sends "BAUD4", and index 9 gives
@@ -221,7 +221,7 @@ namespace Wit.IxtaNex.Core.Modular.Usb2.Controls
             // rate the module was just told to use.
             serialPorts[curIndex].BaudRate = Int32.Parse(cmbBaud.Text);
             serialPorts[curIndex].serialPort.BaudRate = Int32.Parse(cmbBaud.Text);
-            if (serialPorts[curIndex].iTypte == 1)
+            if (serialPorts[curIndex].iType == 1)
             {
                 switch (cmbCheck.SelectedIndex)
                 {
@@ -242,7 +242,7 @@ namespace Wit.IxtaNex.Core.Modular.Usb2.Controls
         {
             if (curIndex == -1)
                 return;
-            if (serialPorts[curIndex].iTypte == 0)
+            if (serialPorts[curIndex].iType == 0)
                 writeData(label1.Text, "NAME" + txtBleName.Text);
             else
                 writeData(label1.Text, "NAME=" + txtBleName.Text);
@@ -252,7 +252,7 @@ namespace Wit.IxtaNex.Core.Modular.Usb2.Controls
         {
             if (curIndex == -1)
                 return;
-            if (serialPorts[curIndex].iTypte == 0)
+            if (serialPorts[curIndex].iType == 0)
                 writeData(label2.Text, "PIN" + txtPwd.Text);
             else
                 writeData(label2.Text, "PIN=" + txtPwd.Text);
@@ -263,7 +263,7 @@ namespace Wit.IxtaNex.Core.Modular.Usb2.Controls
             if (curIndex == -1)
                 return;
             // Only type 0 has a separate parity command. Type 1 sends parity with the baud rate.
-            if (serialPorts[curIndex].iTypte != 0)
+            if (serialPorts[curIndex].iType != 0)
                 return;
             string strCheck = "";
             switch (cmbCheck.SelectedIndex)
@@ -427,7 +427,7 @@ namespace Wit.IxtaNex.Core.Modular.Usb2.Controls
                 // -1 means the command form is still unknown. A bare "AT+BAUD" that gets any reply
                 // marks type 0 (queries without "="). Silence marks type 1 (queries end in "=?",
                 // and parity travels inside the BAUD command).
-                if (serialPorts[curIndex].iTypte == -1)
+                if (serialPorts[curIndex].iType == -1)
                 {
                     //标准型的指令
                     byte[] data = System.Text.Encoding.Default.GetBytes("AT+BAUD");
@@ -435,9 +435,9 @@ namespace Wit.IxtaNex.Core.Modular.Usb2.Controls
                     serialPorts[curIndex].serialPort.Write(data, 0, data.Length);
                     Thread.Sleep(100);
                     if (serialPorts[curIndex].serialPort.BytesToRead == 0)
-                        serialPorts[curIndex].iTypte = 1;
+                        serialPorts[curIndex].iType = 1;
                     else
-                        serialPorts[curIndex].iTypte = 0;
+                        serialPorts[curIndex].iType = 0;
                     // The answer to this probe is dropped, so that it does not run into the
                     // answer of the first read below.
                     serialPorts[curIndex].serialPort.DiscardInBuffer();
@@ -461,7 +461,7 @@ namespace Wit.IxtaNex.Core.Modular.Usb2.Controls
             string[] tempStr = new string[] { "", "", "", "" };
             string strMsg = "";
             string param = "";
-            if (serialPorts[curIndex].iTypte == 1)
+            if (serialPorts[curIndex].iType == 1)
                 param = "=?";
             //=================================================================
             //读取通讯速率
@@ -476,8 +476,8 @@ namespace Wit.IxtaNex.Core.Modular.Usb2.Controls
                     strMsg = strMsg.Substring(pos + 1).Replace("\r\n", "");
                     tempStr[0] = strMsg.Split(',').ElementAtOrDefault(1);
                     // A reply containing "=" to this query also settles an unknown type as 0.
-                    if (serialPorts[curIndex].iTypte == -1)
-                        serialPorts[curIndex].iTypte = 0;
+                    if (serialPorts[curIndex].iType == -1)
+                        serialPorts[curIndex].iType = 0;
                 }
             }
             else
@@ -561,7 +561,7 @@ namespace Wit.IxtaNex.Core.Modular.Usb2.Controls
             {
                 for (int i = 0; i < DeviceModels.Count; i++)
                 {
-                    if (serialPorts[i].iTypte != -1)
+                    if (serialPorts[i].iType != -1)
                     {
                         if (DeviceModels[i].Connector is SPConnector)
                         {
@@ -580,7 +580,7 @@ namespace Wit.IxtaNex.Core.Modular.Usb2.Controls
         }
 
         /// <summary>
-        /// BaudRate 0 means not yet found. iTypte is -1 when unknown, 0 for commands without "=",
+        /// BaudRate 0 means not yet found. iType is -1 when unknown, 0 for commands without "=",
         /// and 1 for "=" and "=?" forms. IsCoreConnect marks a port taken from an existing
         /// connection.
         /// </summary>
@@ -589,7 +589,7 @@ namespace Wit.IxtaNex.Core.Modular.Usb2.Controls
             public SerialPort serialPort { get; set; } = new SerialPort();
             public int BaudRate { get; set; } = 0;
             public bool IsCoreConnect { get; set; } = false;
-            public int iTypte { get; set; } = -1;
+            public int iType { get; set; } = -1;
         }
 
         //接收数据事件实现
