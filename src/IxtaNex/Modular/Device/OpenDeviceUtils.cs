@@ -45,11 +45,11 @@ namespace Wit.IxtaNex.Modular.Device
             {
                 if (DeviceManager.DeviceModels[i].Connector is SPConnector)
                 {
-                    SPConnector M_SPConnector = DeviceManager.DeviceModels[i].Connector as SPConnector;
+                    SPConnector spConnector = DeviceManager.DeviceModels[i].Connector as SPConnector;
 
                     // Only serial connectors are compared, so devices on other connector types
                     // never count as duplicates.
-                    if (portName.Equals(M_SPConnector.SerialPortConfig.PortName) && modbusId.ToString().Equals(DeviceManager.DeviceModels[i].GetDeviceData("ADDR")))
+                    if (portName.Equals(spConnector.SerialPortConfig.PortName) && modbusId.ToString().Equals(DeviceManager.DeviceModels[i].GetDeviceData("ADDR")))
                     {
                         ExistModbusId = true;
                         break;

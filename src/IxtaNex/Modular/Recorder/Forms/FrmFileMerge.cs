@@ -91,16 +91,16 @@ namespace Wit.IxtaNex.Modular.Recorder.Forms
                     // The group key is the name up to the last underscore, then "{0}", then the
                     // extension. E.g. "a_20220923_1.bin" and "a_20220923_2.bin" give key
                     // "a_20220923{0}.bin" with count 2.
-                    int Index = fName.LastIndexOf("_");
-                    int index = fName.LastIndexOf(".");
-                    if (Index > 0)
+                    int underscoreIndex = fName.LastIndexOf("_");
+                    int dotIndex = fName.LastIndexOf(".");
+                    if (underscoreIndex > 0)
                     {
-                        string num = fName.Substring(Index + 1, index - Index - 1);
+                        string num = fName.Substring(underscoreIndex + 1, dotIndex - underscoreIndex - 1);
                         // The suffix between the last underscore and the last dot must be a plain
                         // number from 1 with 1 to 9 digits, the part names that the merge probes.
                         if (num.Length > 0 && num.Length < 10 && int.TryParse(num, out int partNumber) && partNumber > 0 && partNumber.ToString() == num)
                         {
-                            string newFileName = fName.Substring(0, Index) + "{0}" + Path.GetExtension(fileName);
+                            string newFileName = fName.Substring(0, underscoreIndex) + "{0}" + Path.GetExtension(fileName);
                             if (!groupFileNames.ContainsKey(newFileName))
                             {
                                 groupFileNames.Add(newFileName, 1);
@@ -165,9 +165,9 @@ namespace Wit.IxtaNex.Modular.Recorder.Forms
 
         private void MergeFileThread(object oMergeFile)
         {
-            MergeFileInfo MergeFile = (MergeFileInfo)oMergeFile;
-            int iTwo = 0;
-            int iOne = 0;
+            MergeFileInfo mergeFile = (MergeFileInfo)oMergeFile;
+            int foundCount = 0;
+            int partNumber = 0;
             FileStream fsWrite = null;
             FileStream fs = null;
             // A part that cannot be read, or an output that cannot be written, ends this group's
@@ -176,7 +176,7 @@ namespace Wit.IxtaNex.Modular.Recorder.Forms
             {
                 // The output name is the key with "{0}" removed. Any earlier merge result is
                 // deleted and rewritten.
-                string newFileName = WitApplication.RecordDir + "\\" + string.Format(MergeFile.sFileName, "");
+                string newFileName = WitApplication.RecordDir + "\\" + string.Format(mergeFile.sFileName, "");
                 if (File.Exists(newFileName))
                 {
                     File.Delete(newFileName);
@@ -186,13 +186,13 @@ namespace Wit.IxtaNex.Modular.Recorder.Forms
 
                 // Numbers from 1 upward are probed until iFileCount existing parts are found, so
                 // gaps in the numbering are skipped.
-                while (MergeFile.iFileCount > iTwo)
+                while (mergeFile.iFileCount > foundCount)
                 {
-                    iOne++;
-                    string name = string.Format(MergeFile.sFileName, "_" + iOne.ToString());
+                    partNumber++;
+                    string name = string.Format(mergeFile.sFileName, "_" + partNumber.ToString());
                     if (File.Exists(WitApplication.RecordDir + "\\" + name))
                     {
-                        iTwo++;
+                        foundCount++;
                         fs = new FileStream(WitApplication.RecordDir + "\\" + name, FileMode.Open, FileAccess.Read);
                         byte[] buff = new byte[fs.Length];
                         fs.Read(buff, 0, Convert.ToInt32(fs.Length));
@@ -200,7 +200,7 @@ namespace Wit.IxtaNex.Modular.Recorder.Forms
                         // For text parts after the first, bytes before the first CRLF are
                         // skipped, dropping a header line. The CRLF itself is kept as the
                         // separator. .bin parts are always copied whole.
-                        if (iTwo > 1 && Path.GetExtension(name) != ".bin")
+                        if (foundCount > 1 && Path.GetExtension(name) != ".bin")
                         {
                             for (int i = 0; i < buff.Length - 1; i++)
                             {

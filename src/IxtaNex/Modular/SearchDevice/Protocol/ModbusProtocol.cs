@@ -140,37 +140,37 @@ namespace Wit.IxtaNex.Modular.SearchDevice.Protocol
         private SearchProtocolType IsModbusReturnData(byte[] datas, ref SearchResultInfo deviceInfo)
         {
             SearchProtocolType result = SearchProtocolType.None;
-            List<byte> wit = new List<byte>();
+            List<byte> frame = new List<byte>();
             for (int i = 0; datas != null && i < datas.Length; i++)
             {
-                wit.Add(datas[i]);
-                if (wit.Count > 2)
+                frame.Add(datas[i]);
+                if (frame.Count > 2)
                 {
                     // A zero byte count cannot be a read reply, so the window moves on by one
                     // byte.
-                    if (wit[2] == 0)
+                    if (frame[2] == 0)
                     {
-                        wit.RemoveAt(0);
+                        frame.RemoveAt(0);
                         continue;
                     }
 
                     // A full frame is address, function, count, count data bytes and two CRC
                     // bytes, so 5 + count.
-                    if (wit.Count >= wit[2] + 5)
+                    if (frame.Count >= frame[2] + 5)
                     {
                         //判断Modbus16的CRC校验
-                        bool bFlag = Modbus16Utils.CheckModbusCrc16(wit.ToArray());
+                        bool bFlag = Modbus16Utils.CheckModbusCrc16(frame.ToArray());
                         if (bFlag)
                         {
                             result = SearchProtocolType.ModbusProtocol;
-                            deviceInfo.DevAddr = wit[0];
+                            deviceInfo.DevAddr = frame[0];
                             return result;
                         }
                         else
                         {
                             // On a bad CRC the window drops one byte and rescans, finding a frame
                             // that starts later in the buffer.
-                            wit.RemoveAt(0);
+                            frame.RemoveAt(0);
                         }
                     }
                 }
@@ -189,29 +189,29 @@ namespace Wit.IxtaNex.Modular.SearchDevice.Protocol
         {
             resultBytes = new byte[1];
 
-            List<byte> wit = new List<byte>();
+            List<byte> frame = new List<byte>();
             for (int i = 0; datas != null && i < datas.Length; i++)
             {
-                wit.Add(datas[i]);
+                frame.Add(datas[i]);
                 // Bytes are dropped until the window starts with the expected address, so replies
                 // from other IDs are ignored.
-                if (wit[0] != DevAddr)
+                if (frame[0] != DevAddr)
                 {
-                    wit.RemoveAt(0);
+                    frame.RemoveAt(0);
                     continue;
                 }
 
-                if (wit.Count > 2)
+                if (frame.Count > 2)
                 {
-                    if (wit[2] == 0)
+                    if (frame[2] == 0)
                     {
-                        wit.RemoveAt(0);
+                        frame.RemoveAt(0);
                         continue;
                     }
 
-                    if (wit.Count >= wit[2] + 5)
+                    if (frame.Count >= frame[2] + 5)
                     {
-                        resultBytes = wit.ToArray();
+                        resultBytes = frame.ToArray();
 
                         //判断Modbus16的CRC校验
                         bool bFlag = Modbus16Utils.CheckModbusCrc16(resultBytes);
@@ -221,7 +221,7 @@ namespace Wit.IxtaNex.Modular.SearchDevice.Protocol
                         }
                         else
                         {
-                            wit.RemoveAt(0);
+                            frame.RemoveAt(0);
                         }
                     }
                 }

@@ -250,7 +250,7 @@ namespace Wit.IxtaNex.Core.Modular.Playback.Entity
                     byte[] bytes = GetRowData(infoRowIndex);
                     // These values are reset for every row, so a frame type missing from a row
                     // exports as zero.
-                    double[] AccData = new double[4], WsData = new double[4], AngData = new double[4], MsgData = new double[4], Port0Data = new double[4];
+                    double[] AccData = new double[4], WsData = new double[4], AngData = new double[4], MagData = new double[4], Port0Data = new double[4];
                     double T = 0;
                     double hPa = 0, altitude = 0;
                     double yaw = 0, Nvelocity = 0, Wvelocity = 0;
@@ -263,11 +263,11 @@ namespace Wit.IxtaNex.Core.Modular.Playback.Entity
                     for (int i = 0; i + 10 < bytes.Length; i += 11)
                     {
                         byte[] bufferByte = bytes.Skip(i).Take(11).ToArray();
-                        double[] MsgData1 = new double[4];
-                        MsgData1[0] = BitConverter.ToInt16(bufferByte, 2);
-                        MsgData1[1] = BitConverter.ToInt16(bufferByte, 4);
-                        MsgData1[2] = BitConverter.ToInt16(bufferByte, 6);
-                        MsgData1[3] = BitConverter.ToInt16(bufferByte, 8);
+                        double[] FrameData = new double[4];
+                        FrameData[0] = BitConverter.ToInt16(bufferByte, 2);
+                        FrameData[1] = BitConverter.ToInt16(bufferByte, 4);
+                        FrameData[2] = BitConverter.ToInt16(bufferByte, 6);
+                        FrameData[3] = BitConverter.ToInt16(bufferByte, 8);
 
                         switch (bufferByte[1])
                         {
@@ -285,50 +285,50 @@ namespace Wit.IxtaNex.Core.Modular.Playback.Entity
                                 break;
                             case 0x51:
                                 // Temperature is in hundredths, so 2500 gives 25.00.
-                                T = MsgData1[3] / 100.0;
+                                T = FrameData[3] / 100.0;
                                 // Full scale is ±16 g, so 16384 gives 8 g.
-                                MsgData1[0] = MsgData1[0] / 32768.0 * 16.0;
-                                MsgData1[1] = MsgData1[1] / 32768.0 * 16.0;
-                                MsgData1[2] = MsgData1[2] / 32768.0 * 16.0;
-                                AccData[0] = MsgData1[0];
-                                AccData[1] = MsgData1[1];
-                                AccData[2] = MsgData1[2];
-                                AccData[3] = MsgData1[3];
+                                FrameData[0] = FrameData[0] / 32768.0 * 16.0;
+                                FrameData[1] = FrameData[1] / 32768.0 * 16.0;
+                                FrameData[2] = FrameData[2] / 32768.0 * 16.0;
+                                AccData[0] = FrameData[0];
+                                AccData[1] = FrameData[1];
+                                AccData[2] = FrameData[2];
+                                AccData[3] = FrameData[3];
                                 break;
                             case 0x52:
-                                T = MsgData1[3] / 100.0;
+                                T = FrameData[3] / 100.0;
                                 // Full scale is ±2000 deg/s, so 16384 gives 1000 deg/s.
-                                MsgData1[0] = MsgData1[0] / 32768.0 * 2000.0;
-                                MsgData1[1] = MsgData1[1] / 32768.0 * 2000.0;
-                                MsgData1[2] = MsgData1[2] / 32768.0 * 2000.0;
-                                WsData[0] = MsgData1[0];
-                                WsData[1] = MsgData1[1];
-                                WsData[2] = MsgData1[2];
-                                WsData[3] = MsgData1[3];
+                                FrameData[0] = FrameData[0] / 32768.0 * 2000.0;
+                                FrameData[1] = FrameData[1] / 32768.0 * 2000.0;
+                                FrameData[2] = FrameData[2] / 32768.0 * 2000.0;
+                                WsData[0] = FrameData[0];
+                                WsData[1] = FrameData[1];
+                                WsData[2] = FrameData[2];
+                                WsData[3] = FrameData[3];
                                 break;
                             case 0x53:
-                                T = MsgData1[3] / 100.0;
+                                T = FrameData[3] / 100.0;
                                 // Full scale is ±180 deg, so 16384 gives 90 deg.
-                                MsgData1[0] = MsgData1[0] / 32768.0 * 180;
-                                MsgData1[1] = MsgData1[1] / 32768.0 * 180;
-                                MsgData1[2] = MsgData1[2] / 32768.0 * 180;
-                                AngData[0] = MsgData1[0];
-                                AngData[1] = MsgData1[1];
-                                AngData[2] = MsgData1[2];
-                                AngData[3] = MsgData1[3];
+                                FrameData[0] = FrameData[0] / 32768.0 * 180;
+                                FrameData[1] = FrameData[1] / 32768.0 * 180;
+                                FrameData[2] = FrameData[2] / 32768.0 * 180;
+                                AngData[0] = FrameData[0];
+                                AngData[1] = FrameData[1];
+                                AngData[2] = FrameData[2];
+                                AngData[3] = FrameData[3];
                                 break;
                             case 0x54:
-                                T = MsgData1[3] / 100.0;
-                                MsgData[0] = MsgData1[0];
-                                MsgData[1] = MsgData1[1];
-                                MsgData[2] = MsgData1[2];
-                                MsgData[3] = MsgData1[3];
+                                T = FrameData[3] / 100.0;
+                                MagData[0] = FrameData[0];
+                                MagData[1] = FrameData[1];
+                                MagData[2] = FrameData[2];
+                                MagData[3] = FrameData[3];
                                 break;
                             case 0x55:
-                                Port0Data[0] = MsgData1[0];
-                                Port0Data[1] = MsgData1[1];
-                                Port0Data[2] = MsgData1[2];
-                                Port0Data[3] = MsgData1[3];
+                                Port0Data[0] = FrameData[0];
+                                Port0Data[1] = FrameData[1];
+                                Port0Data[2] = FrameData[2];
+                                Port0Data[3] = FrameData[3];
                                 break;
                             case 0x56:
                                 hPa = BitConverter.ToInt32(bufferByte, 2);
@@ -351,7 +351,7 @@ namespace Wit.IxtaNex.Core.Modular.Playback.Entity
                         }
                     }
 
-                    sb.AppendLine(string.Format("{0}\t{1}\t{2}\t{3}\t{4}\t{5}\t{6}\t{7}\t{8}\t{9}\t{10}\t{11}\t{12}\t{13}\t{14}\t{15}\t{16}\t{17}\t{18}\t{19}\t{20}\t{21}", 0x50, time, AccData[0].ToString("f3"), AccData[1].ToString("f3"), AccData[2].ToString("f3"), WsData[0].ToString("f3"), WsData[1].ToString("f3"), WsData[2].ToString("f3"), AngData[0].ToString("f2"), AngData[1].ToString("f2"), AngData[2].ToString("f2"), T.ToString("f2"), MsgData[0], MsgData[1], MsgData[2], (Longitude / 10000000.0).ToString("f6"), (Latitude / 10000000.0).ToString("f6"), Wvelocity, Nvelocity, yaw, hPa, altitude));
+                    sb.AppendLine(string.Format("{0}\t{1}\t{2}\t{3}\t{4}\t{5}\t{6}\t{7}\t{8}\t{9}\t{10}\t{11}\t{12}\t{13}\t{14}\t{15}\t{16}\t{17}\t{18}\t{19}\t{20}\t{21}", 0x50, time, AccData[0].ToString("f3"), AccData[1].ToString("f3"), AccData[2].ToString("f3"), WsData[0].ToString("f3"), WsData[1].ToString("f3"), WsData[2].ToString("f3"), AngData[0].ToString("f2"), AngData[1].ToString("f2"), AngData[2].ToString("f2"), T.ToString("f2"), MagData[0], MagData[1], MagData[2], (Longitude / 10000000.0).ToString("f6"), (Latitude / 10000000.0).ToString("f6"), Wvelocity, Nvelocity, yaw, hPa, altitude));
                 }
                 // Any existing file is overwritten. Any exception makes the method return false.
                 File.WriteAllText(transFileName, sb.ToString());

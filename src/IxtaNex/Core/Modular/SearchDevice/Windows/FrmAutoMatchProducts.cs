@@ -142,7 +142,7 @@ namespace Wit.IxtaNex.Core.Modular.SearchDevice.Windows
                 {
                     searchDeviceModeList = new SearchDeviceModeList();
                 }
-                bool b = true;
+                bool isNewMode = true;
                 if (searchDeviceModeList.searchDeviceInfos != null)
                 {
                     for (int j = 0; j < searchDeviceModeList.searchDeviceInfos.Count; j++)
@@ -150,7 +150,7 @@ namespace Wit.IxtaNex.Core.Modular.SearchDevice.Windows
                         if (searchDeviceModeList.searchDeviceInfos[j].sDeviceMode == SearchMode)
                         {
 
-                            b = false;
+                            isNewMode = false;
                             break;
                         }
                     }
@@ -159,7 +159,7 @@ namespace Wit.IxtaNex.Core.Modular.SearchDevice.Windows
                 {
                     searchDeviceModeList.searchDeviceInfos = new List<SearchDeviceInfo>();
                 }
-                if (b)
+                if (isNewMode)
                 {
                     SearchDeviceInfo searchDeviceInfo = new SearchDeviceInfo();
                     searchDeviceInfo.sDeviceMode = SearchMode;
@@ -350,9 +350,9 @@ namespace Wit.IxtaNex.Core.Modular.SearchDevice.Windows
                     if (searchResultInfo.iRate > 0 && searchResultInfo.protocolType == SearchProtocolType.None)
                     {
                         //遍历设备地址0x50~0x7f
-                        for (int i2 = 0x50; i2 <= 0x7f; i2++)
+                        for (int devAddr = 0x50; devAddr <= 0x7f; devAddr++)
                         {
-                            buff = Modbus16Utils.GetRead((byte)i2, 0x2e, 1);
+                            buff = Modbus16Utils.GetRead((byte)devAddr, 0x2e, 1);
                             comKeyArr[i].serialPort.Write(buff, 0, buff.Length);
                             Thread.Sleep(80);
                             buffNum = comKeyArr[i].serialPort.BytesToRead;
@@ -371,9 +371,9 @@ namespace Wit.IxtaNex.Core.Modular.SearchDevice.Windows
                         if (searchResultInfo.protocolType == SearchProtocolType.None)
                         {
                             //遍历设备地址0x00~0x50
-                            for (int i2 = 0x00; i2 < 0x50; i2++)
+                            for (int devAddr = 0x00; devAddr < 0x50; devAddr++)
                             {
-                                buff = Modbus16Utils.GetRead((byte)i2, 0x2e, 1);
+                                buff = Modbus16Utils.GetRead((byte)devAddr, 0x2e, 1);
                                 comKeyArr[i].serialPort.Write(buff, 0, buff.Length);
                                 Thread.Sleep(80);
                                 buffNum = comKeyArr[i].serialPort.BytesToRead;
@@ -460,24 +460,24 @@ namespace Wit.IxtaNex.Core.Modular.SearchDevice.Windows
             // entry finished closes the other ports and the form.
             comKeyArr[i].IsSearchFinish = true;
             bool isAllOver = true;
-            for (int i2 = 0; i2 < comKeyArr.Count; i2++)
+            for (int j = 0; j < comKeyArr.Count; j++)
             {
-                if (!comKeyArr[i2].IsSearchFinish)
+                if (!comKeyArr[j].IsSearchFinish)
                 {
                     isAllOver = false;
                 }
             }
             if (isAllOver)
             {
-                for (int i2 = 0; i2 < comKeyArr.Count; i2++)
+                for (int j = 0; j < comKeyArr.Count; j++)
                 {
-                    if (i2 != i)
+                    if (j != i)
                     {
                         try
                         {
                             // Aborted threads do not close their own ports, so they are closed
                             // here.
-                            comKeyArr[i2].serialPort.Close();
+                            comKeyArr[j].serialPort.Close();
                         }
                         catch (Exception ex)
                         {
