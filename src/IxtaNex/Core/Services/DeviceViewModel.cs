@@ -228,7 +228,7 @@ namespace Wit.IxtaNex.Core.Services
             }
             catch (Exception ex)
             {
-                MessageBoxResult result = SYSMessageBox.Show(new MessageBoxInfo
+                SYSMessageBox.Show(new MessageBoxInfo
                 {
                     Message = OpenErrorTips.ToString() + ex.Message,
                     Caption = promptTips.ToString(),

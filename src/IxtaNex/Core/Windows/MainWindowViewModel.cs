@@ -239,7 +239,6 @@ namespace Wit.IxtaNex.Core.Windows
                     // Rebuilt from scratch each time, so closed or removed devices drop out of the
                     // menu.
                     MainWindow.MainMenu.ConfigMenuItem.Items.Clear();
-                    WitProductOption nowOption = WitApplication.NowMode;
                     for (int i = 0; i < DeviceManager.DeviceModels.Count; i++)
                     {
                         DeviceModel deviceModel = DeviceManager.DeviceModels[i];
@@ -309,7 +308,7 @@ namespace Wit.IxtaNex.Core.Windows
             }
             catch (Exception)
             {
-                MessageBoxResult result = HandyControl.Controls.MessageBox.Show(new MessageBoxInfo()
+                HandyControl.Controls.MessageBox.Show(new MessageBoxInfo()
                 {
                     Message = $"{UnableOpenTips}",
                     Caption = $"{promptTips}",
@@ -343,7 +342,7 @@ namespace Wit.IxtaNex.Core.Windows
             if (!inputDialogViewModel.Value.Equals("") && inputDialogViewModel.Value.ToLower().Equals("developer-password-placeholder"))
             {
                 BolDeveloper = true;
-                MessageBoxResult result = HandyControl.Controls.MessageBox.Show(new MessageBoxInfo()
+                HandyControl.Controls.MessageBox.Show(new MessageBoxInfo()
                 {
                     Message = $"{enteredTips}",
                     Caption = $"{promptTips}",
@@ -359,7 +358,7 @@ namespace Wit.IxtaNex.Core.Windows
         {
             if (BolDeveloper)
             {
-                MessageBoxResult result = HandyControl.Controls.MessageBox.Show(new MessageBoxInfo()
+                HandyControl.Controls.MessageBox.Show(new MessageBoxInfo()
                 {
                     Message = $"{AlreadyTips}",
                     Caption = $"{promptTips}",
@@ -482,7 +481,7 @@ namespace Wit.IxtaNex.Core.Windows
             if (DeviceManager.FirstDeviceModel == null)
             {
 
-                MessageBoxResult result = HandyControl.Controls.MessageBox.Show(new MessageBoxInfo()
+                HandyControl.Controls.MessageBox.Show(new MessageBoxInfo()
                 {
                     Message = $"{openDeviceTips}",
                     Caption = $"{promptTips}",

@@ -150,7 +150,7 @@ namespace Wit.GenSoftware.Modular.Playback.Windows
             // is.
             if (playbackInfo == null || !playbackInfo.Completed)
             {
-                var result1 = HandyControl.Controls.MessageBox.Show(new MessageBoxInfo
+                HandyControl.Controls.MessageBox.Show(new MessageBoxInfo
                 {
                     Message = SelectionError.ToString(),
                     Caption = promptTips.ToString(),

@@ -155,7 +155,7 @@ namespace Wit.GenSoftware.Modular.Playback.Windows
             // shows a prompt and leaves the play state as it is.
             if (playbackInfo == null || !playbackInfo.Completed)
             {
-                var result1 = HandyControl.Controls.MessageBox.Show(new MessageBoxInfo
+                HandyControl.Controls.MessageBox.Show(new MessageBoxInfo
                 {
                     Message = SelectFileTips.ToString(),
                     Button = MessageBoxButton.OK,
@@ -301,7 +301,7 @@ namespace Wit.GenSoftware.Modular.Playback.Windows
         {
             if (playbackInfo == null || !playbackInfo.Completed)
             {
-                var result1 = HandyControl.Controls.MessageBox.Show(new MessageBoxInfo
+                HandyControl.Controls.MessageBox.Show(new MessageBoxInfo
                 {
                     Message = SelectCorrectFileTips.ToString(),
                     Button = MessageBoxButton.OK,
@@ -325,7 +325,7 @@ namespace Wit.GenSoftware.Modular.Playback.Windows
             }
             else
             {
-                var result1 = HandyControl.Controls.MessageBox.Show(new MessageBoxInfo
+                HandyControl.Controls.MessageBox.Show(new MessageBoxInfo
                 {
                     Message = FileErrorTips.ToString(),
                     Button = MessageBoxButton.OK,

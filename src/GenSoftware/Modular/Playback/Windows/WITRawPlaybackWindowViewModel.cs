@@ -230,7 +230,7 @@ namespace Wit.GenSoftware.Modular.Playback.Windows
             // action.
             if (string.IsNullOrEmpty(PlayFilePath) || !isCheck)
             {
-                var result1 = HandyControl.Controls.MessageBox.Show(new MessageBoxInfo
+                HandyControl.Controls.MessageBox.Show(new MessageBoxInfo
                 {
                     Message = SelectFileTips.ToString(),
                     Button = MessageBoxButton.OK,

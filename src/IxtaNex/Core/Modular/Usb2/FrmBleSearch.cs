@@ -201,7 +201,7 @@ namespace Wit.IxtaNex.Core.Modular.Usb2
             }
             catch (Exception ex)
             {
-                (comKeyArr[portName].IsSearchFinish) = true;
+                comKeyArr[portName].IsSearchFinish = true;
                 return;
             }
             Thread.Sleep(300);
@@ -209,8 +209,8 @@ namespace Wit.IxtaNex.Core.Modular.Usb2
             // streaming data, so the port is flagged as a connected sensor and is not probed.
             if (comKeyArr[portName].serialPort.BytesToRead > 0)
             {
-                (comKeyArr[portName].IsCoreConnect) = true;
-                (comKeyArr[portName].IsSearchFinish) = true;
+                comKeyArr[portName].IsCoreConnect = true;
+                comKeyArr[portName].IsSearchFinish = true;
                 comKeyArr[portName].serialPort.Close();
             }
             else
@@ -222,7 +222,7 @@ namespace Wit.IxtaNex.Core.Modular.Usb2
                 {
                     if (bolExit)
                     {
-                        (comKeyArr[portName].IsSearchFinish) = true;
+                        comKeyArr[portName].IsSearchFinish = true;
                         comKeyArr[portName].serialPort.Close();
                         return;
                     }
@@ -245,29 +245,29 @@ namespace Wit.IxtaNex.Core.Modular.Usb2
                             Console.WriteLine(comKeyArr[portName].serialPort.BaudRate.ToString() + "," + comKeyArr[portName].serialPort.Parity.ToString() + "=" + sR);
                             if (sR.StartsWith("OK"))
                             {
-                                (comKeyArr[portName].BaudRate) = comKeyArr[portName].serialPort.BaudRate;
+                                comKeyArr[portName].BaudRate = comKeyArr[portName].serialPort.BaudRate;
                                 sR = get_WriteData_Result(portName, "BAUD", "", true, 500);
                                 // The read is always sent as "AT+BAUD", because iType is still -1
                                 // here. An empty reply marks the module as type 1 (answers only
                                 // the "=?" form), any reply as type 0.
                                 if (sR == string.Empty)
-                                    (comKeyArr[portName].iType) = 1;
+                                    comKeyArr[portName].iType = 1;
                                 else
-                                    (comKeyArr[portName].iType) = 0;
-                                (comKeyArr[portName].IsSearchOK) = true;
-                                (comKeyArr[portName].IsSearchFinish) = true;
+                                    comKeyArr[portName].iType = 0;
+                                comKeyArr[portName].IsSearchOK = true;
+                                comKeyArr[portName].IsSearchFinish = true;
                                 return;
                             }
                         }
                     }
                     catch (Exception ex)
                     {
-                        (comKeyArr[portName].IsSearchFinish) = true;
+                        comKeyArr[portName].IsSearchFinish = true;
                         comKeyArr[portName].serialPort.Close();
                         return;
                     }
                 }
-                (comKeyArr[portName].IsSearchFinish) = true;
+                comKeyArr[portName].IsSearchFinish = true;
                 comKeyArr[portName].serialPort.Close();
             }
         }

@@ -23,10 +23,8 @@ using Wit.Controls.Modular.DataView.Modular.Unity3DModelView.Controls;
 using Wit.SDK.Modular.Language;
 using Wit.SDK.Modular.Language.Entity;
 using Wit.SDK.Modular.Language.Emuns;
-using HandyControl.Data;
 using Wit.IxtaNex.Core.Modular.SearchDevice.Windows;
 using Wit.SDK.Modular.Sensor.Modular.Connector.Role;
-using System.Diagnostics;
 using Wit.SDK.Utils;
 
 namespace Wit.IxtaNex.Modular.MainWindow.Controls
@@ -403,7 +401,7 @@ namespace Wit.IxtaNex.Modular.MainWindow.Controls
             if (!File.Exists(updateFilePath))
             {
                 // A missing updater only shows a message; nothing else is launched.
-                var result = HandyControl.Controls.MessageBox.Show(new MessageBoxInfo
+                HandyControl.Controls.MessageBox.Show(new MessageBoxInfo
                 {
                     Message = UpdateFileMissTips.ToString(),
                     Caption = TipTips.ToString(),

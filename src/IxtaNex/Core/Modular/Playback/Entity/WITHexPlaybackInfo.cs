@@ -156,7 +156,7 @@ namespace Wit.IxtaNex.Core.Modular.Playback.Entity
         }
         private void ManageDataPackThread(object oPackNo)
         {
-            int PackNo = int.Parse(oPackNo.ToString());
+            int PackNo = (int)oPackNo;
             long dataLen = threadPackInfos[PackNo].dataSize;
 
             List<byte> ActiveByte = new List<byte>();
@@ -244,7 +244,7 @@ namespace Wit.IxtaNex.Core.Modular.Playback.Entity
             {
                 StringBuilder sb = new StringBuilder();
 
-                sb.AppendLine(string.Format("address\tTime(s)\tax(g)\tay(g)\taz(g)\twx(deg/s)\twy(deg/s)\twz(deg/s)\tAngleX(deg)\tAngleY(deg)\tAngleZ(deg)\tTemperature(°)\thx\thy\thz\tLongitude\tLatitude\tGPSHeight\tGPSYaw\tGroundVelocity\tPressure\tHeight"));
+                sb.AppendLine("address\tTime(s)\tax(g)\tay(g)\taz(g)\twx(deg/s)\twy(deg/s)\twz(deg/s)\tAngleX(deg)\tAngleY(deg)\tAngleZ(deg)\tTemperature(°)\thx\thy\thz\tLongitude\tLatitude\tGPSHeight\tGPSYaw\tGroundVelocity\tPressure\tHeight");
                 for (int infoRowIndex = 0; infoRowIndex < this.DataCount; infoRowIndex++)
                 {
                     byte[] bytes = GetRowData(infoRowIndex);

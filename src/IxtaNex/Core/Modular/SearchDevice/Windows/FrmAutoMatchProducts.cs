@@ -121,8 +121,7 @@ namespace Wit.IxtaNex.Core.Modular.SearchDevice.Windows
             {
                 try
                 {
-                    Type t = new SearchDeviceModeList().GetType();
-                    XmlSerializer xmlSer = new XmlSerializer(t);
+                    XmlSerializer xmlSer = new XmlSerializer(typeof(SearchDeviceModeList));
                     // The file is closed even when it cannot be read, so it can be rewritten below.
                     using (FileStream fs = new FileStream(fileName, FileMode.Open))
                     {
@@ -171,8 +170,7 @@ namespace Wit.IxtaNex.Core.Modular.SearchDevice.Windows
             }
             //执行写入
             FileStream fss = new FileStream(fileName, FileMode.Create);
-            Type tt = searchDeviceModeList.GetType();
-            XmlSerializer serializer = new XmlSerializer(tt);
+            XmlSerializer serializer = new XmlSerializer(searchDeviceModeList.GetType());
             serializer.Serialize(fss, searchDeviceModeList);
             fss.Close();
             fss.Dispose();
@@ -230,7 +228,7 @@ namespace Wit.IxtaNex.Core.Modular.SearchDevice.Windows
         /// </summary>
         private void StartMatch(object oIndex)
         {
-            int i = int.Parse(oIndex.ToString());
+            int i = (int)oIndex;
             comKeyArr[i].serialPort.BaudRate = DeviceRateArr[0];
             try
             {
