@@ -225,10 +225,10 @@ namespace Wit.GenSoftware.Modular.SearchDevice.Windows
             {
                 // The window belongs to the UI thread, but this method runs on a timer thread, so
                 // Close is marshalled through the dispatcher.
-                this.SearchDeviceWindow.Dispatcher.Invoke((new Action(() => 
+                this.SearchDeviceWindow.Dispatcher.Invoke(new Action(() => 
                 {
                     this.SearchDeviceWindow.Close();                    
-                })));
+                }));
             }
 
             return;
